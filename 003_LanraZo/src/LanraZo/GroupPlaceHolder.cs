@@ -1,0 +1,12 @@
+using System.Web.UI;
+using System.Web.UI.WebControls;
+
+namespace LanraZo
+{
+	public enum GroupPlaceHolderTypes
+	{
+		HideIfInGroup,
+		ShowIfInGroup
+	}
+
+}

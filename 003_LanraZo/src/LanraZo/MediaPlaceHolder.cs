@@ -1,0 +1,11 @@
+using System.Web.UI;
+using System.Web.UI.WebControls;
+
+namespace LanraZo
+{
+	public enum MediaPlaceHolderTypes
+	{
+		HideIfInMedia,
+		ShowIfInMedia
+	}
+}

@@ -1,0 +1,12 @@
+namespace LanraZo
+{
+	public enum MediaType
+	{
+		All,
+		Screen,
+		Print,
+		File,
+		Dialog,
+		Handheld
+	}
+}

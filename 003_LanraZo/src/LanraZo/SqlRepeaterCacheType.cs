@@ -1,0 +1,9 @@
+namespace LanraZo
+{
+	public enum SqlRepeaterCacheType
+	{
+		None,
+		QueryResults,
+		HTML
+	}
+}
