@@ -247,5 +247,6 @@ namespace AlnoNo
         public virtual extern short GetInputPageRotation(int PageNumber);
         [DispId(-552), MethodImpl(MethodImplOptions.PreserveSig | MethodImplOptions.InternalCall)]
         public virtual extern void AboutBox();
+        public virtual extern int FlattenRemainingFormFields { [MethodImpl(MethodImplOptions.InternalCall)] get; [MethodImpl(MethodImplOptions.InternalCall)] set; }
     }
 }

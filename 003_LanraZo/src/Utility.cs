@@ -6,10 +6,7 @@ using System.Web.UI;
 using System.Web.UI.HtmlControls;
 using System.Web.UI.WebControls;
 
-using LanraZo.Controls;
 using AlnoNo;
-using NetSpell.SpellChecker.Dictionary;
-using NetSpell.SpellChecker;
 
 namespace LanraZo
 {

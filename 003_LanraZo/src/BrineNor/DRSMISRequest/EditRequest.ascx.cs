@@ -447,7 +447,7 @@ namespace LanraZo.Modules.DRSMISRequest
 			}
 		}
 
-		private void InitializeUserInformation( User user, System.Web.UI.HtmlControls.HtmlInputHidden DivisionID,
+		private void InitializeUserInformation( WebServices.GetUserInformation.User user, System.Web.UI.HtmlControls.HtmlInputHidden DivisionID,
 			System.Web.UI.HtmlControls.HtmlInputHidden DivisionName, System.Web.UI.HtmlControls.HtmlInputHidden orgUnitID,
 			TextBox SectionName, HtmlInputHidden LocationID, 
 			HtmlInputHidden LocationName, System.Web.UI.WebControls.TextBox StreetAddress, System.Web.UI.WebControls.TextBox City,
@@ -623,7 +623,7 @@ namespace LanraZo.Modules.DRSMISRequest
 		private void SetDefaultContactPerson()
 		{
 			int contactRoleID;
-			User userInformation;
+			WebServices.GetUserInformation.User userInformation;
 
 			// If the user is a contact but not an admin use himself as the contact
 			if( _isContact && !_isAdmin )

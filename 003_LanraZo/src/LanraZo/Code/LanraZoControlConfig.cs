@@ -88,7 +88,7 @@ namespace LanraZo {
             (controlConfigNode.Attributes["cssfile"] != null) ?  controlConfigNode.Attributes["cssfile"].Value : string.Empty,
             (controlConfigNode.Attributes["javascriptfile"] != null) ? controlConfigNode.Attributes["javascriptfile"].Value : string.Empty,
             (controlConfigNode.Attributes["javascriptonload"] != null) ? controlConfigNode.Attributes["javascriptonload"].Value : string.Empty,
-            (controlConfigNode.Attributes["media"] != null) ? Utility.GetMediaType(controlConfigNode.Attributes["media"].Value) : MediaType.Both
+            (controlConfigNode.Attributes["media"] != null) ? Utility.GetMediaType(controlConfigNode.Attributes["media"].Value) : MediaType.All
             ) {
             foreach (XmlElement settingConfigNode in controlConfigNode.ChildNodes) 
             	if (settingConfigNode.Name == "setting")

@@ -6,7 +6,6 @@ namespace LanraZo.Modules.Editor {
     using System.Web.UI;
     using System.Web.UI.HtmlControls;
     using System.Web.UI.WebControls;
-    using LanraZo.Code.Logging;
 
     public class UploadToLibraryDialog : Page {
 

@@ -9,8 +9,6 @@ namespace LanraZo.Modules.Editor {
     using System.Web.UI.WebControls;
     using LanraZo.Code;
     using LanraZo.Code.Controls;
-    using LanraZo.Code.Data;
-    using LanraZo.Code.Logging;
 
     public class ViewDraft : LanraZoBaseUserControl {
         

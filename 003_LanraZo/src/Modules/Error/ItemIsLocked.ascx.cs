@@ -5,7 +5,6 @@ namespace LanraZo.Modules.Error {
     using System.Web;
     using System.Web.UI;
     using System.Web.UI.WebControls;
-    using LanraZo.Code.Logging;
 
     public class ItemIsLocked : LanraZoBaseUserControl {
         protected PlaceHolder UserPlaceHolder;

@@ -167,7 +167,7 @@ namespace LanraZo.Modules.TORVILIOEquipment
 			if (!Convert.IsDBNull(param9.Value))
 			{
 				GetUserInformation infocall = new GetUserInformation();
-				User u = infocall.GetInformation(Convert.ToInt32(param9.Value));
+				WebServices.GetUserInformation.User u = infocall.GetInformation(Convert.ToInt32(param9.Value));
 				FromPropertyControlCoordinatorUserIDHiddenValue.Value = u.UserID.ToString();
 				FromPropertyControlCoordinatorNameTextBox.Text = u.FirstName + " " + u.LastName;
 

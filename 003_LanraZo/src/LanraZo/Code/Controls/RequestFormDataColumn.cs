@@ -1,7 +1,6 @@
 using System;
 using System.Data;
 using LanraZo.Code.Controls;
-using LanraZo.Code.Controls.ViewControls;
 
 
 namespace LanraZo.Code.Controls {

@@ -5,7 +5,6 @@ using System.Data.SqlClient;
 using System.Web;
 using System.Web.UI;
 using System.Web.UI.WebControls;
-using NetSpell.SpellChecker.Dictionary;
 
 namespace LanraZo.Modules.TORVILIOEquipment
 {

@@ -4,7 +4,7 @@ using System.Data.SqlClient;
 using System.Web.UI.WebControls;
 using System.Text.RegularExpressions;
 
-using LanraZoBaseUserControl=LanraZo.Code.LanraZoBaseUserControl;
+using LanraZoBaseUserControl=LanraZo.LanraZoBaseUserControl;
 using CachedDropDownList=LanraZo.Code.Controls.CachedDropDownList;
 
 namespace LanraZo.Modules.Search {

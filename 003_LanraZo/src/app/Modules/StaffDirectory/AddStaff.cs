@@ -1,6 +1,6 @@
 using System;
 using System.Web.UI.WebControls;
-using LanraZoBaseUserControl=LanraZo.Code.LanraZoBaseUserControl;
+using LanraZoBaseUserControl=LanraZo.LanraZoBaseUserControl;
 using CachedDropDownList=LanraZo.Code.Controls.CachedDropDownList;
 
 namespace LanraZo.Modules.StaffDirectory {

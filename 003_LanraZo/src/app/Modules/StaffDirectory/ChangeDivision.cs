@@ -3,7 +3,7 @@ using System.Data;
 using System.Data.SqlClient;
 using System.Web.UI.WebControls;
 using System.Web.UI.HtmlControls;
-using LanraZoBaseUserControl=LanraZo.Code.LanraZoBaseUserControl;
+using LanraZoBaseUserControl=LanraZo.LanraZoBaseUserControl;
 using CachedDropDownList=LanraZo.Code.Controls.CachedDropDownList;
 
 namespace LanraZo.Modules.StaffDirectory {

@@ -5,7 +5,7 @@ using System.Web.UI;
 using System.Web.UI.WebControls;
 using RequestFormDataTable=LanraZo.Code.Controls.RequestFormDataTable;
 using RequestFormDataColumn=LanraZo.Code.Controls.RequestFormDataColumn;
-using LanraZoBaseUserControl=LanraZo.Code.LanraZoBaseUserControl;
+using LanraZoBaseUserControl=LanraZo.LanraZoBaseUserControl;
 
 namespace LanraZo.Modules.StaffDirectory {
 	public class EditDivision : LanraZoBaseUserControl {

@@ -16,7 +16,7 @@ namespace LanraZo.Modules.StaffDirectory
 			base.OnInit (e);
 
 			GetUserInformation getUserInformation = new GetUserInformation();
-			User user = getUserInformation.GetInformation(Convert.ToInt32(Request.Form["UserID"]));
+			WebServices.GetUserInformation.User user = getUserInformation.GetInformation(Convert.ToInt32(Request.Form["UserID"]));
 			
 			Response.AddHeader("Content-Type", "text/xml");
 			Response.Write(user.ToString());
