@@ -160,6 +160,7 @@ namespace LanraZo
 				_moduleID = _errorModuleID;
 				_typeID = _pageNotFoundErrorTypeID;
 				_itemID = _defaultItemID;
+				_lanraZoItem = LanraZoItem.GetLanraZoItem(_itemID, _siteID, this);
 			}
 
 			if (_lanraZoItem.Exists && _moduleID == _defaultModuleID) _typeID = _lanraZoItem.TypeID;

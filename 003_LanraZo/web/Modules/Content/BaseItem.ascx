@@ -1,0 +1,3 @@
+<%@ Control Language="C#" Inherits="LanraZo.Modules.Content.BaseItem" %>
+<h1><%= LanraZoItem.Title %></h1>
+<div class="content"><%= Content %></div>
