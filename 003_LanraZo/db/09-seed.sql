@@ -4,21 +4,78 @@ USE LanraZo;
 
 INSERT INTO Site (SiteID, Name) VALUES (1, 'Intranet');
 INSERT INTO Section (SectionID, SiteID, Name, ShowInSearch) VALUES
-	(1, 1, 'Home', 1), (2, 1, 'About Us', 1), (3, 1, 'Internal', 0);
+	(1, 1, 'Home', 1), (2, 1, 'About Us', 1), (3, 1, 'Internal', 0), (4, 1, 'Events', 1), (5, 1, 'Newsroom', 1);
 
 INSERT INTO Item (ItemID, ItemTypeID, Title, Summary, Content) VALUES
 	(1, 7, 'Welcome to the Intranet', 'The home page of the intranet.', '<p>News, events and the staff directory of the department.</p>'),
 	(2, 2, 'About Us', 'Who we are.', '<p>The department serves the people of the state.</p>'),
 	(3, 1, 'Staff Handbook', 'Rules for staff.', '<p>Working hours are 8:30 to 5:00.</p>'),
 	(4, 1, 'Budget Planning', 'Restricted budget notes.', '<p>The budget draft for next year.</p>'),
-	(5, 1, 'Old Policies', 'Policies no longer in force.', '<p>The policies of 1999.</p>');
+	(5, 1, 'Old Policies', 'Policies no longer in force.', '<p>The policies of 1999.</p>'),
+	(6, 8, 'News', 'All the news.', '<p>The news of the department.</p>'),
+	(7, 4, 'Events', 'The calendar.', '<p>Meetings, trainings and celebrations.</p>'),
+	(8, 3, 'Newsroom', 'Press releases.', '<p>Releases for the press.</p>'),
+	(11, 1, 'Expired Notice', 'A notice that has expired.', '<p>The parking lot closes on Friday.</p>'),
+	(12, 1, 'Our History', 'Since 1917.', '<p>The department was founded in 1917.</p>'),
+	(13, 1, 'Leave Policy', 'Vacation and sick leave.', '<p>Staff earn ten days of leave a year.</p>'),
+	(20, 0, 'New Director Named', 'A new director starts Monday.', '<p>The board named a new director.</p>'),
+	(21, 0, 'Budget Approved', 'The budget passed.', '<p>The legislature approved the budget.</p>'),
+	(22, 0, 'Office Moves', 'Two offices move.', '<p>Two field offices move next month.</p>'),
+	(23, 0, 'Training Schedule', 'Spring trainings.', '<p>The spring training schedule is out.</p>'),
+	(24, 0, 'Picnic Photos', 'Photos of the picnic.', '<p>See the photos of the staff picnic.</p>'),
+	(25, 0, 'Draft Announcement', 'Not yet public.', '<p>An announcement that is not active.</p>'),
+	(27, 0, 'Press Release: Grants', 'Grants awarded.', '<p>The department awarded ten grants.</p>'),
+	(30, 1, 'Features', 'The features of the home page.', ''),
+	(31, 1, 'New Building Opens', 'The new building opens.', '<p>The new building on Main Street opens today.</p>'),
+	(32, 1, 'Last Month''s Feature', 'An old feature.', '<p>An old feature.</p>'),
+	(50, -3, 'Accessible Forms', 'Our forms work with screen readers.', '<p>All forms now work with screen readers.</p>'),
+	(60, -2, 'Staff Handbook Link', '', ''),
+	(61, -2, 'Our History Link', '', '');
+
+INSERT INTO Item (ItemID, ItemTypeID, Title, Summary, Content, EventStartDate, EventEndDate, EventLocation, EventContactName, EventContactPhone, EventContactPhoneType, EventContactEmail) VALUES
+	(40, -1, 'Board Meeting', 'The monthly board meeting.', '<p>The board meets.</p>', CURDATE() + INTERVAL 10 HOUR, CURDATE() + INTERVAL 12 HOUR, 'Room 101', 'Ada Admin', '2175550100', 'Voice', 'admin@lanrazo.test'),
+	(41, -1, 'Safety Training', 'Training for all staff.', '<p>Fire safety.</p>', CURDATE() + INTERVAL 2 DAY + INTERVAL 9 HOUR, CURDATE() + INTERVAL 2 DAY + INTERVAL 11 HOUR, 'Auditorium', '', '', '', ''),
+	(42, -1, 'Annual Conference', 'The conference of next month.', '<p>The annual conference.</p>', CURDATE() + INTERVAL 20 DAY, CURDATE() + INTERVAL 21 DAY, 'Convention Center', '', '', '', '');
+
+INSERT INTO Item (ItemID, ItemTypeID, Title, Summary, Content, ExternalContentURL, ExternalContentType) VALUES
+	(9, 9, 'Benefits Portal', 'Benefits information.', '<p>Benefits are explained on the portal.</p>', 'page.aspx?item=3', 'Embed'),
+	(10, 9, 'Handbook Shortcut', 'Goes to the handbook.', '', 'page.aspx?item=3', 'Redirect');
+UPDATE Item SET ExternalContentURL = 'page.aspx?item=3' WHERE ItemID = 60;
+UPDATE Item SET ExternalContentURL = 'page.aspx?item=12' WHERE ItemID = 61;
 
 INSERT INTO ItemSite (ItemID, SiteID, ParentID, SectionID, Lineage, Depth, SortOrder, ScopeTypeID, Inactive, Restricted) VALUES
 	(1, 1, 0, 1, ',', 0, 0, 3, 0, 0),
 	(2, 1, 1, 2, ',1,', 1, 1, 2, 0, 0),
 	(3, 1, 2, 2, ',1,2,', 2, 1, 1, 0, 0),
 	(4, 1, 2, 2, ',1,2,', 2, 2, 1, 0, 1),
-	(5, 1, 2, 2, ',1,2,', 2, 3, 1, 1, 0);
+	(5, 1, 2, 2, ',1,2,', 2, 3, 1, 1, 0),
+	(6, 1, 1, 1, ',1,', 1, 2, 1, 0, 0),
+	(7, 1, 1, 4, ',1,', 1, 3, 2, 0, 0),
+	(8, 1, 1, 5, ',1,', 1, 4, 2, 0, 0),
+	(9, 1, 1, 1, ',1,', 1, 5, 1, 0, 0),
+	(10, 1, 1, 1, ',1,', 1, 6, 1, 0, 0),
+	(12, 1, 2, 2, ',1,2,', 2, 4, 1, 0, 0),
+	(13, 1, 3, 2, ',1,2,3,', 3, 1, 1, 0, 0),
+	(30, 1, 1, 1, ',1,', 1, 9, 1, 0, 0),
+	(31, 1, 30, 1, ',1,30,', 2, 1, 1, 0, 0),
+	(32, 1, 30, 1, ',1,30,', 2, 2, 1, 0, 0),
+	(40, 1, 7, 4, ',1,7,', 2, 1, 1, 0, 0),
+	(41, 1, 7, 4, ',1,7,', 2, 2, 1, 0, 0),
+	(42, 1, 7, 4, ',1,7,', 2, 3, 1, 0, 0),
+	(50, 1, 2, 2, ',1,2,', 2, 5, 1, 0, 0),
+	(60, 1, 1, 1, ',1,', 1, 10, 1, 0, 0),
+	(61, 1, 1, 1, ',1,', 1, 11, 1, 0, 0);
+
+INSERT INTO ItemSite (ItemID, SiteID, ParentID, SectionID, Lineage, Depth, SortOrder, PostDate, ExpireDate, Inactive) VALUES
+	(11, 1, 2, 2, ',1,2,', 2, 6, NOW() - INTERVAL 30 DAY, NOW() - INTERVAL 1 DAY, 0),
+	(20, 1, 6, 1, ',1,6,', 2, 0, NOW() - INTERVAL 10 MINUTE, '9999-12-31', 0),
+	(21, 1, 6, 1, ',1,6,', 2, 0, NOW() - INTERVAL 1 DAY, '9999-12-31', 0),
+	(22, 1, 6, 1, ',1,6,', 2, 0, NOW() - INTERVAL 2 DAY, '9999-12-31', 0),
+	(23, 1, 6, 1, ',1,6,', 2, 0, NOW() - INTERVAL 8 DAY, '9999-12-31', 0),
+	(24, 1, 6, 1, ',1,6,', 2, 0, NOW() - INTERVAL 9 DAY, '9999-12-31', 0),
+	(25, 1, 6, 1, ',1,6,', 2, 0, NOW() - INTERVAL 3 DAY, '9999-12-31', 1),
+	(27, 1, 8, 5, ',1,8,', 2, 0, NOW() - INTERVAL 1 DAY, '9999-12-31', 0);
+UPDATE ItemSite SET PostDate = NOW() - INTERVAL 10 DAY WHERE ItemID = 32;
 
 INSERT INTO Users (UserID, UserName, Password, FirstName, LastName, Context, Email) VALUES
 	(1, 'admin', 'admin', 'Ada', 'Admin', 'OU=Staff,O=LanraZo', 'admin@lanrazo.test'),

@@ -1,0 +1,2 @@
+<%@ Control Language="C#" Inherits="LanraZo.Modules.Content.Featurettes" %>
+<div class="featurettes"><h2>Featured work</h2><asp:Repeater id="FeaturetteRepeater" runat="server" EnableViewState="false"><ItemTemplate><div class="featurette"><h3><%# Eval("Title") %></h3><%# Eval("Content") %><asp:PlaceHolder id="ShowEditFeaturettePlaceHolder" runat="server"> <a href="page.aspx?module=2&amp;type=0&amp;item=<%# Eval("ItemID") %>">edit</a></asp:PlaceHolder></div></ItemTemplate></asp:Repeater></div>

@@ -1,0 +1,2 @@
+<%@ Control Language="C#" Inherits="LanraZo.Modules.Content.NewsArchive" %>
+<div class="newsArchive"><asp:Repeater id="NewsRepeater" runat="server" EnableViewState="false"><ItemTemplate><p><a href="page.aspx?item=<%# Eval("ItemID") %>"><%# Eval("Title") %></a><%# LanraZoPage.GetSmallInactiveImg((bool)Eval("Inactive")) %> <%# Eval("PostDate", "{0:d}") %><br /><%# Eval("Summary") %></p></ItemTemplate></asp:Repeater></div>
