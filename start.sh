@@ -9,11 +9,12 @@ HTTP_PORT="${LANRAZO_HTTP_PORT:-8080}"
 FASTCGI_PORT="${LANRAZO_FASTCGI_PORT:-9000}"
 SQL_PORT="${LANRAZO_SQL_PORT:-14330}"
 MARIADB_PORT="${LANRAZO_MARIADB_PORT:-33060}"
+LDAP_PORT="${LANRAZO_LDAP_PORT:-3890}"
 WEB="$ROOT/003_LanraZo/web"
 URL="http://127.0.0.1:$HTTP_PORT/page.aspx"
 
 stop() {
-	for name in nginx fastcgi sqlserver mariadb; do
+	for name in nginx fastcgi sqlserver slapd mariadb; do
 		if [ -f "$RUN/$name.pid" ]; then kill "$(cat "$RUN/$name.pid")" 2>/dev/null || true; rm -f "$RUN/$name.pid"; fi
 	done
 	sleep 1
@@ -55,8 +56,18 @@ dotnet "$ROOT/stubs/SqlServer/bin/Debug/net10.0/SqlServer.dll" "$SQL_PORT" "$MAR
 echo $! >"$RUN/sqlserver.pid"
 wait_for "bash -c '</dev/tcp/127.0.0.1/$SQL_PORT'" "The SQL Server stand-in"
 
+# The LDAP directory
+sed "s|@RUN@|$RUN|g" "$ROOT/003_LanraZo/ldap/slapd.conf" >"$RUN/slapd.conf"
+if [ ! -d "$RUN/ldap" ]; then
+	mkdir -p "$RUN/ldap"
+	slapadd -f "$RUN/slapd.conf" -l "$ROOT/003_LanraZo/ldap/seed.ldif" >"$RUN/slapadd.log" 2>&1
+fi
+slapd -f "$RUN/slapd.conf" -h "ldap://127.0.0.1:$LDAP_PORT/" >"$RUN/slapd.log" 2>&1
+wait_for "bash -c '</dev/tcp/127.0.0.1/$LDAP_PORT'" "slapd"
+
 # The web application
 sed -i "s/127\.0\.0\.1,[0-9]*;/127.0.0.1,$SQL_PORT;/g" "$WEB/Web.config"
+sed -i "s/\(key=\"LdapServerPort\" value=\"\)[0-9]*/\1$LDAP_PORT/" "$WEB/Sites/Intranet/Site.config"
 fastcgi-mono-server4 /applications=/:"$WEB" /socket=tcp:127.0.0.1:"$FASTCGI_PORT" /logfile="$RUN/fastcgi.log" >"$RUN/fastcgi.out" 2>&1 &
 echo $! >"$RUN/fastcgi.pid"
 mkdir -p "$RUN/nginx"

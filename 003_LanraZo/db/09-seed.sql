@@ -1,10 +1,10 @@
--- Seed data: one site whose root item has ItemID = SiteID, a few pages, and the users to
--- log in with (admin / admin, editor / editor).
+-- Seed data: one site whose root item has ItemID = SiteID (and each section's ID is its
+-- section page's ItemID), pages, news, events, and the users to log in with.
 USE LanraZo;
 
 INSERT INTO Site (SiteID, Name) VALUES (1, 'Intranet');
 INSERT INTO Section (SectionID, SiteID, Name, ShowInSearch) VALUES
-	(1, 1, 'Home', 1), (2, 1, 'About Us', 1), (3, 1, 'Internal', 0), (4, 1, 'Events', 1), (5, 1, 'Newsroom', 1);
+	(1, 1, 'Home', 1), (2, 1, 'About Us', 1), (7, 1, 'Events', 1), (8, 1, 'Newsroom', 1), (14, 1, 'Internal', 0);
 
 INSERT INTO Item (ItemID, ItemTypeID, Title, Summary, Content) VALUES
 	(1, 7, 'Welcome to the Intranet', 'The home page of the intranet.', '<p>News, events and the staff directory of the department.</p>'),
@@ -50,8 +50,8 @@ INSERT INTO ItemSite (ItemID, SiteID, ParentID, SectionID, Lineage, Depth, SortO
 	(4, 1, 2, 2, ',1,2,', 2, 2, 1, 0, 1),
 	(5, 1, 2, 2, ',1,2,', 2, 3, 1, 1, 0),
 	(6, 1, 1, 1, ',1,', 1, 2, 1, 0, 0),
-	(7, 1, 1, 4, ',1,', 1, 3, 2, 0, 0),
-	(8, 1, 1, 5, ',1,', 1, 4, 2, 0, 0),
+	(7, 1, 1, 7, ',1,', 1, 3, 2, 0, 0),
+	(8, 1, 1, 8, ',1,', 1, 4, 2, 0, 0),
 	(9, 1, 1, 1, ',1,', 1, 5, 1, 0, 0),
 	(10, 1, 1, 1, ',1,', 1, 6, 1, 0, 0),
 	(12, 1, 2, 2, ',1,2,', 2, 4, 1, 0, 0),
@@ -59,9 +59,9 @@ INSERT INTO ItemSite (ItemID, SiteID, ParentID, SectionID, Lineage, Depth, SortO
 	(30, 1, 1, 1, ',1,', 1, 9, 1, 0, 0),
 	(31, 1, 30, 1, ',1,30,', 2, 1, 1, 0, 0),
 	(32, 1, 30, 1, ',1,30,', 2, 2, 1, 0, 0),
-	(40, 1, 7, 4, ',1,7,', 2, 1, 1, 0, 0),
-	(41, 1, 7, 4, ',1,7,', 2, 2, 1, 0, 0),
-	(42, 1, 7, 4, ',1,7,', 2, 3, 1, 0, 0),
+	(40, 1, 7, 7, ',1,7,', 2, 1, 1, 0, 0),
+	(41, 1, 7, 7, ',1,7,', 2, 2, 1, 0, 0),
+	(42, 1, 7, 7, ',1,7,', 2, 3, 1, 0, 0),
 	(50, 1, 2, 2, ',1,2,', 2, 5, 1, 0, 0),
 	(60, 1, 1, 1, ',1,', 1, 10, 1, 0, 0),
 	(61, 1, 1, 1, ',1,', 1, 11, 1, 0, 0);
@@ -74,15 +74,18 @@ INSERT INTO ItemSite (ItemID, SiteID, ParentID, SectionID, Lineage, Depth, SortO
 	(23, 1, 6, 1, ',1,6,', 2, 0, NOW() - INTERVAL 8 DAY, '9999-12-31', 0),
 	(24, 1, 6, 1, ',1,6,', 2, 0, NOW() - INTERVAL 9 DAY, '9999-12-31', 0),
 	(25, 1, 6, 1, ',1,6,', 2, 0, NOW() - INTERVAL 3 DAY, '9999-12-31', 1),
-	(27, 1, 8, 5, ',1,8,', 2, 0, NOW() - INTERVAL 1 DAY, '9999-12-31', 0);
+	(27, 1, 8, 8, ',1,8,', 2, 0, NOW() - INTERVAL 1 DAY, '9999-12-31', 0);
 UPDATE ItemSite SET PostDate = NOW() - INTERVAL 10 DAY WHERE ItemID = 32;
 
 INSERT INTO Users (UserID, UserName, Password, FirstName, LastName, Context, Email) VALUES
 	(1, 'admin', 'admin', 'Ada', 'Admin', 'OU=Staff,O=LanraZo', 'admin@lanrazo.test'),
-	(2, 'editor', 'editor', 'Eddie', 'Editor', 'OU=Staff,O=LanraZo', 'editor@lanrazo.test');
+	(2, 'editor', 'editor', 'Eddie', 'Editor', 'OU=Staff,O=LanraZo', 'editor@lanrazo.test'),
+	(3, 'lena', '', 'Lena', 'Directory', 'OU=Former,O=LanraZo', 'lena@lanrazo.test'),
+	(4, 'grace', 'grace', 'Grace', 'Groupadmin', 'OU=Staff,O=LanraZo', 'grace@lanrazo.test');
 
-INSERT INTO LanraZoGroup (GroupID, Name, IsSingleMember) VALUES (1, 'LanraZo Administrators', 0);
-INSERT INTO GroupMember (GroupID, UserID, IsGroupAdmin) VALUES (1, 1, 1);
+INSERT INTO LanraZoGroup (GroupID, Name, IsSingleMember) VALUES
+	(1, 'LanraZo Administrators', 0), (2, 'User Maintenance', 0), (3, 'Web Team', 0);
+INSERT INTO GroupMember (GroupID, UserID, IsGroupAdmin) VALUES (1, 1, 1), (2, 1, 1), (3, 4, 1), (3, 2, 0);
 
 INSERT INTO ItemAuthority (ItemID, UserID, GroupID, Authority) VALUES
 	(1, NULL, 1, 5),

@@ -51,7 +51,17 @@ namespace LanraZo.Tests
 
 		public string Get(string path)
 		{
-			return Read(_client.GetAsync(SiteFixture.Url + path).Result);
+			HttpRequestMessage request = new HttpRequestMessage(HttpMethod.Get, SiteFixture.Url + path);
+			if (Response != null) request.Headers.Referrer = Location;
+			return Read(_client.SendAsync(request).Result);
+		}
+
+		/// <summary>Posts these fields to a page, as a script of the site does.</summary>
+		public string PostTo(string path, params string[] fieldsAndValues)
+		{
+			Dictionary<string, string> form = new Dictionary<string, string>();
+			for (int i = 0; i < fieldsAndValues.Length; i += 2) form[fieldsAndValues[i]] = fieldsAndValues[i + 1];
+			return Read(_client.PostAsync(SiteFixture.Url + path, new FormUrlEncodedContent(form)).Result);
 		}
 
 		/// <summary>Posts the page's form back, with these fields (named by the end of their name) and the button.</summary>

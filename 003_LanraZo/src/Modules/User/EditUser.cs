@@ -141,9 +141,9 @@ namespace LanraZo.Modules.User {
 		#region SubmitButton Events
 
 		private void SubmitButton_Click(object sender, EventArgs e) {
-			PhoneIsInvalidCustomValidator.IsValid = Utility.IsPhone(PhoneTextBox.Text);
-
 			Page.Validate();
+
+			PhoneIsInvalidCustomValidator.IsValid = Utility.IsPhone(PhoneTextBox.Text);
 
 			if (!Page.IsValid) {
 				PageErrors.FillErrors();

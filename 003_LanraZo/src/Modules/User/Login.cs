@@ -46,7 +46,7 @@ namespace LanraZo.Modules.User {
 
 			if (!Page.IsPostBack && Request.UrlReferrer != null)
 				ReferrerHiddenValue.Value = Request.UrlReferrer.ToString();
-			else if (Request.QueryString["Logout"] != null) {
+			if (Request.QueryString["Logout"] != null) {
 				// Perform some logout tasks like deleteting locks
 				DeleteItemLocks();
 
