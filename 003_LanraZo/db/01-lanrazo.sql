@@ -10,6 +10,7 @@ CREATE TABLE Site (
 CREATE TABLE Section (
 	SectionID INT PRIMARY KEY,
 	SiteID INT NOT NULL,
+	ParentID INT NULL,
 	Name VARCHAR(100) NOT NULL,
 	ShowInSearch BOOLEAN NOT NULL DEFAULT 1
 );
@@ -63,6 +64,18 @@ CREATE TABLE ItemDraft (
 	DraftApprovalTypeID INT NOT NULL,
 	UserID INT NOT NULL,
 	CreatedDate DATETIME NOT NULL
+);
+
+-- The saved versions of items; a deleted item keeps its last version here.
+CREATE TABLE ItemHistory (
+	ItemHistoryID BIGINT AUTO_INCREMENT PRIMARY KEY,
+	ItemID INT NOT NULL,
+	Title VARCHAR(100) NOT NULL,
+	Summary VARCHAR(500) NOT NULL DEFAULT '',
+	Keywords TEXT,
+	Content MEDIUMTEXT,
+	UserID INT NULL,
+	SaveDate DATETIME NOT NULL
 );
 
 CREATE TABLE Users (

@@ -90,3 +90,31 @@ INSERT INTO GroupMember (GroupID, UserID, IsGroupAdmin) VALUES (1, 1, 1), (2, 1,
 INSERT INTO ItemAuthority (ItemID, UserID, GroupID, Authority) VALUES
 	(1, NULL, 1, 5),
 	(2, 2, NULL, 2);
+
+-- The editor and the tools: versions, a deleted, an orphaned and an unapproved page, a lock,
+-- a draft, and a second site.
+INSERT INTO Site (SiteID, Name) VALUES (100, 'Extranet');
+INSERT INTO Section (SectionID, SiteID, Name, ShowInSearch) VALUES (100, 100, 'Partners', 1);
+INSERT INTO Item (ItemID, ItemTypeID, Title, Summary, Content) VALUES
+	(15, 1, 'Retired Page', 'A page that was deleted.', '<p>Gone.</p>'),
+	(16, 1, 'Lost Page', 'A page whose parent is gone.', '<p>Where is my parent?</p>'),
+	(17, 1, 'Pending Policy', 'A policy waiting for approval.', '<p>A new dress code.</p>'),
+	(100, 7, 'Partner Home', 'The extranet.', '<p>Welcome, partners.</p>'),
+	(101, 1, 'Partner Guide', 'How to work with us.', '<p>The guide for partners.</p>'),
+	(102, 1, 'Partner FAQ', 'Questions of partners.', '<p>Frequently asked questions.</p>');
+INSERT INTO ItemSite (ItemID, SiteID, ParentID, SectionID, Lineage, Depth, SortOrder, Deleted, ApprovalLevel, RequiredApprovalLevel) VALUES
+	(15, 1, 2, 2, ',1,2,', 2, 7, 1, 0, 0),
+	(16, 1, 99, 2, ',1,99,', 2, 1, 0, 0, 0),
+	(17, 1, 2, 2, ',1,2,', 2, 8, 0, 0, 1),
+	(100, 100, 0, 100, ',', 0, 0, 0, 0, 0),
+	(101, 100, 100, 100, ',100,', 1, 1, 0, 0, 0),
+	(102, 100, 101, 100, ',100,101,', 2, 1, 0, 0, 0);
+INSERT INTO ItemHistory (ItemID, Title, Summary, Content, UserID, SaveDate) VALUES
+	(3, 'Staff Handbook', 'Rules for staff.', '<p>Working hours are 8:00 to 4:30.</p>', 1, NOW() - INTERVAL 20 DAY),
+	(3, 'Staff Handbook', 'Rules for staff.', '<p>Working hours are 8:15 to 4:45.</p>', 2, NOW() - INTERVAL 10 DAY),
+	(15, 'Retired Page', 'A page that was deleted.', '<p>The retired content.</p>', 2, NOW() - INTERVAL 5 DAY),
+	(17, 'Pending Policy', 'A policy waiting for approval.', '<p>A new dress code.</p>', 2, NOW() - INTERVAL 1 DAY);
+INSERT INTO ItemLock (ItemID, UserID, ExpirationDate) VALUES (12, 4, NOW() + INTERVAL 1 DAY);
+INSERT INTO ItemDraft (ItemID, ItemTypeID, Title, Summary, Keywords, Content, DraftApprovalTypeID, UserID, CreatedDate) VALUES
+	(13, 1, 'Leave Policy (draft)', 'Vacation and sick leave.', '', '<p>Staff earn twelve days of leave a year.</p>', 1, 2, NOW());
+INSERT INTO ItemAuthority (ItemID, UserID, GroupID, Authority) VALUES (100, NULL, 1, 5);

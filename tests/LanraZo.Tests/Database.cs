@@ -27,5 +27,13 @@ namespace LanraZo.Tests
 		{
 			Query(sql, database);
 		}
+
+		/// <summary>A new content page of site 1 under the parent, for a test of its own.</summary>
+		public static int NewItem(string title, int parentID)
+		{
+			return Convert.ToInt32(Query("INSERT INTO Item (ItemTypeID, Title, Summary, Content) VALUES (1, '" + title + "', '', '<p>" + title + " text</p>');" +
+				"INSERT INTO ItemSite (ItemID, SiteID, ParentID, SectionID, Lineage, Depth) SELECT LAST_INSERT_ID(), 1, p.ItemID, p.SectionID, CONCAT(p.Lineage, p.ItemID, ','), p.Depth + 1 " +
+				"FROM ItemSite p WHERE p.ItemID = " + parentID + " AND p.SiteID = 1; SELECT MAX(ItemID) FROM Item;"));
+		}
 	}
 }

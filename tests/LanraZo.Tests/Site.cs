@@ -69,7 +69,7 @@ namespace LanraZo.Tests
 		{
 			Dictionary<string, string> form = Fields();
 			for (int i = 0; i < fieldsAndValues.Length; i += 2)
-				form[FieldName(fieldsAndValues[i], form.Keys)] = fieldsAndValues[i + 1];
+				form[FieldName(fieldsAndValues[i], Regex.Matches(Html, "name=\"([^\"]*)\"").Cast<Match>().Select(m => m.Groups[1].Value))] = fieldsAndValues[i + 1];
 			if (button != null)
 			{
 				Match submit = Regex.Match(Html, "<input[^>]*name=\"([^\"]*" + button + ")\"[^>]*value=\"([^\"]*)\"");
@@ -109,6 +109,11 @@ namespace LanraZo.Tests
 		{
 			Match match = Regex.Match(tag, "\\s" + name + "=\"([^\"]*)\"");
 			return match.Success ? WebUtility.HtmlDecode(match.Groups[1].Value) : null;
+		}
+
+		public string Send(HttpRequestMessage request)
+		{
+			return Read(_client.SendAsync(request).Result);
 		}
 
 		private string Read(HttpResponseMessage response)
