@@ -118,3 +118,17 @@ INSERT INTO ItemLock (ItemID, UserID, ExpirationDate) VALUES (12, 4, NOW() + INT
 INSERT INTO ItemDraft (ItemID, ItemTypeID, Title, Summary, Keywords, Content, DraftApprovalTypeID, UserID, CreatedDate) VALUES
 	(13, 1, 'Leave Policy (draft)', 'Vacation and sick leave.', '', '<p>Staff earn twelve days of leave a year.</p>', 1, 2, NOW());
 INSERT INTO ItemAuthority (ItemID, UserID, GroupID, Authority) VALUES (100, NULL, 1, 5);
+
+-- Search: a section that doesn't show in search, and the grant library.
+INSERT INTO Item (ItemID, ItemTypeID, Title, Summary, Content, Keywords) VALUES
+	(14, 2, 'Internal', 'Pages for the staff only.', '<p>Internal pages.</p>', ''),
+	(19, 1, 'Internal Budget Memo', 'A memo about the budget.', '<p>The budget memo for managers.</p>', ''),
+	(18, 1, 'Grant Library', 'The grants we offer.', '<p>Search the grants below.</p>', ''),
+	(51, 50, 'Rural Health Grant', 'Grants for rural clinics.', '<p>Clinics in rural counties may apply.</p>', 'Health Rural'),
+	(52, 50, 'School Reading Grant', 'Grants for reading programs.', '<p>Schools with reading programs may apply.</p>', 'Education Urban');
+INSERT INTO ItemSite (ItemID, SiteID, ParentID, SectionID, Lineage, Depth, SortOrder) VALUES
+	(14, 1, 1, 14, ',1,', 1, 12),
+	(19, 1, 14, 14, ',1,14,', 2, 1),
+	(18, 1, 1, 1, ',1,', 1, 13),
+	(51, 1, 18, 1, ',1,18,', 2, 1),
+	(52, 1, 18, 1, ',1,18,', 2, 2);

@@ -372,6 +372,8 @@ public class TdsSession
 		sql = Regex.Replace(sql, @"\b(\w+)\.dbo\.", "$1.", RegexOptions.IgnoreCase);
 		sql = Regex.Replace(sql, @"\bdbo\.", "", RegexOptions.IgnoreCase);
 		sql = Regex.Replace(sql, @"\bGETDATE\(\)", "NOW()", RegexOptions.IgnoreCase);
+		sql = Regex.Replace(sql, @"('(?:[^']|'')*')\s*\+\s*([\w.]+)\s*\+\s*('(?:[^']|'')*')", "CONCAT($1, $2, $3)");
+		sql = Regex.Replace(sql, @"\bLIKE\s+(@\w+)", "REGEXP TSqlLikePattern($1)", RegexOptions.IgnoreCase);
 		Match top = Regex.Match(sql, @"^\s*SELECT\s+TOP\s+(\d+)\s", RegexOptions.IgnoreCase);
 		if (top.Success) sql = "SELECT " + sql.Substring(top.Length) + " LIMIT " + top.Groups[1].Value;
 		return sql;
