@@ -33,6 +33,7 @@ if [ "${1:-}" = "stop" ]; then stop; exit 0; fi
 if curl -sf -o /dev/null "$URL"; then echo "LanraZo is running at $URL"; exit 0; fi
 stop
 mkdir -p "$RUN"
+chmod 755 "$RUN"
 if [ -z "${LANRAZO_SKIP_BUILD:-}" ]; then
 	dotnet build "$ROOT/LanraZo.sln" -nologo -v q >"$RUN/build.log" || { cat "$RUN/build.log"; exit 1; }
 fi
