@@ -132,3 +132,24 @@ INSERT INTO ItemSite (ItemID, SiteID, ParentID, SectionID, Lineage, Depth, SortO
 	(18, 1, 1, 1, ',1,', 1, 13),
 	(51, 1, 18, 1, ',1,18,', 2, 1),
 	(52, 1, 18, 1, ',1,18,', 2, 2);
+
+-- The staff directory: divisions, job titles, locations with codes, org units, people and phones.
+INSERT INTO Division (DivisionID, Name, DefaultStaffDirectoryAuthorityID) VALUES (10, 'Field Services', 1), (20, 'Administration', 2);
+INSERT INTO JobTitle (JobTitleID, Name, DivisionID) VALUES (1, 'Case Manager', 10), (2, 'Director', 20), (3, 'Clerk', 10);
+INSERT INTO Location (LocationID, Name, StreetAddress, SuiteNumber, City, ZipCode, Phone, County, Region, DivisionID) VALUES
+	(1, 'Springfield Office', '100 Main Street', '2A', 'Springfield', '62701', '2175550100', 'Sangamon', 1, 10),
+	(2, 'Chicago Office', '200 Lake Street', '', 'Chicago', '60601', '3125550200', 'Cook', 2, 20);
+INSERT INTO LocationCode (Code, LocationID, Description, UserID) VALUES
+	('123-AB-456-CD-E', 1, 'Springfield front office', 2), ('789-CH-012-LK-S', 2, 'Chicago warehouse', 1);
+INSERT INTO OrgUnit (OrgUnitID, Name, ParentID, SupervisorID, DivisionID) VALUES (1, 'Intake', NULL, 2, 10), (2, 'Records', 1, NULL, 10), (3, 'Budget Office', NULL, 1, 20);
+UPDATE Users SET DivisionID = 20, AuthorityID = 5 WHERE UserID = 1;
+UPDATE Users SET DivisionID = 10, AuthorityID = 4 WHERE UserID = 2;
+UPDATE Users SET DivisionID = 10, AuthorityID = 1 WHERE UserID = 4;
+INSERT INTO Users (UserID, UserName, Password, FirstName, LastName, DivisionID, AuthorityID, Comments) VALUES
+	(5, NULL, '', 'Sam', 'Staffer', 10, 1, 'Works the front desk.'),
+	(6, 'pat', 'pat', 'Pat', 'Phoneless', 20, 1, '');
+INSERT INTO UserJobTitle (UserID, JobTitleID) VALUES (1, 2), (2, 1), (5, 3);
+INSERT INTO UserLocation (UserID, LocationID) VALUES (1, 2), (2, 1), (5, 1), (6, 2);
+INSERT INTO UserOrgUnit (UserID, OrgUnitID) VALUES (2, 1), (5, 2), (1, 3);
+INSERT INTO PhoneNumber (UserID, Phone, Extension, PhoneType, PrivateNumber, `Rank`) VALUES
+	(1, '3125550201', '', 'Voice', 0, 1), (2, '2175550111', '12', 'Voice', 0, 1), (2, '2175550999', '', 'Cell', 1, 2), (5, '2175550112', '', 'Voice', 0, 1);

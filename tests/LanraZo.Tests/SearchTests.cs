@@ -58,7 +58,7 @@ namespace LanraZo.Tests
 			browser.Get("page.aspx?module=5&type=0&item=1");
 			browser.Post("SearchStaff", "QuickSearch", "Eddie");
 
-			Assert.Equal("?module=4&type=0&item=1&search=Eddie", browser.Location.Query);
+			Assert.Equal("?module=4&type=1&item=1&userid=2", browser.Location.Query);
 		}
 	}
 }

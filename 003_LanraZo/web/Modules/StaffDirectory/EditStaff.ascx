@@ -1,0 +1,31 @@
+<%@ Control Language="C#" Inherits="LanraZo.Modules.StaffDirectory.EditStaff" %>
+<%@ Register TagPrefix="lz" TagName="PageErrors" Src="~/Modules/Error/PageErrors.ascx" %>
+<h1><%= LanraZoPage.PageTitle %></h1>
+<asp:PlaceHolder id="CannotEditUserPlaceHolder" runat="server" Visible="false">
+<asp:PlaceHolder id="NotAuthorizedToEditPlaceHolder" runat="server" Visible="false"><p class="error">You may not edit this person.</p></asp:PlaceHolder>
+<asp:PlaceHolder id="UserIsNotInYourDivisionPlaceHolder" runat="server" Visible="false"><p class="error">This person is not in your division.</p></asp:PlaceHolder></asp:PlaceHolder>
+<asp:PlaceHolder id="CanEditUserPlaceHolder" runat="server">
+<lz:PageErrors id="PageErrors" runat="server" />
+<asp:RequiredFieldValidator id="UserNameRequiredFieldValidator" runat="server" ControlToValidate="UserNameTextBox" ErrorMessage="A user name is required." Display="None" EnableClientScript="false" />
+<asp:CustomValidator id="UserNameInUseCustomValidator" runat="server" ErrorMessage="That user name is already in use." Display="None" EnableClientScript="false" />
+<input type="hidden" id="OriginalUserNameHiddenValue" runat="server" /><input type="hidden" id="DivisionID" runat="server" />
+<table>
+<tr><td>User name</td><td><asp:TextBox id="UserNameTextBox" runat="server" MaxLength="50" /></td></tr>
+<asp:PlaceHolder id="PasswordPlaceHolder" runat="server"><tr><td>Password</td><td><asp:TextBox id="PasswordTextBox" runat="server" MaxLength="50" /></td></tr></asp:PlaceHolder>
+<tr><td>Name</td><td><asp:TextBox id="FirstNameTextBox" runat="server" MaxLength="50" /> <asp:TextBox id="MiddleInitialTextBox" runat="server" MaxLength="1" Columns="1" /> <asp:TextBox id="LastNameTextBox" runat="server" MaxLength="50" /></td></tr>
+<tr><td>Employee type</td><td><lz:ReadOnlyDropDownList id="EmployeeTypeDropDownList" runat="server"><asp:ListItem Value="Employee">Employee</asp:ListItem><asp:ListItem Value="Contractor">Contractor</asp:ListItem><asp:ListItem Value="Volunteer">Volunteer</asp:ListItem></lz:ReadOnlyDropDownList></td></tr>
+<tr><td>Authority</td><td><lz:ReadOnlyDropDownList id="AuthorityIDDropDownList" runat="server"><asp:ListItem Value="0">None</asp:ListItem><asp:ListItem Value="1">Own listing</asp:ListItem><asp:ListItem Value="2">2</asp:ListItem><asp:ListItem Value="3">3</asp:ListItem><asp:ListItem Value="4">Division</asp:ListItem><asp:ListItem Value="5">Everything</asp:ListItem></lz:ReadOnlyDropDownList></td></tr>
+<tr><td>Comments</td><td><asp:TextBox id="CommentsTextBox" runat="server" TextMode="MultiLine" /></td></tr>
+<asp:PlaceHolder id="EditJobTitlesPlaceHolder" runat="server"><tr><td>Job titles</td><td><asp:Repeater id="JobTitleRepeater" runat="server" EnableViewState="false"><ItemTemplate><select name="JobTitle<%# JobTitleCounter %>"><asp:Repeater runat="server" DataSource='<%# GetJobTitlesForDivision() %>'><ItemTemplate><option value="<%# Eval("Value") %>"<%# (string)Eval("Value") == CurrentJobTitleValue() ? " selected=\"selected\"" : "" %>><%# Eval("Text") %></option></ItemTemplate></asp:Repeater></select> </ItemTemplate></asp:Repeater>
+	<select name="JobTitleNew"><asp:Repeater runat="server" DataSource='<%# GetJobTitlesForDivision() %>'><ItemTemplate><option value="<%# Eval("Value") %>"><%# Eval("Text") %></option></ItemTemplate></asp:Repeater></select></td></tr></asp:PlaceHolder>
+<tr><td>Locations</td><td><asp:Repeater id="LocationRepeater" runat="server" EnableViewState="false"><ItemTemplate><select name="Location<%# LocationCounter %>"><asp:Repeater runat="server" DataSource='<%# GetLocationsForDivision() %>'><ItemTemplate><option value="<%# Eval("Value") %>"<%# (string)Eval("Value") == CurrentLocationValue() ? " selected=\"selected\"" : "" %>><%# Eval("Text") %></option></ItemTemplate></asp:Repeater></select> </ItemTemplate></asp:Repeater></td></tr>
+<asp:PlaceHolder id="EditOrgUnitsPlaceHolder" runat="server"><tr><td>Org units (ID)</td><td><asp:Repeater id="OrgUnitRepeater" runat="server" EnableViewState="false"><ItemTemplate><input type="text" size="4" name="OrgUnitID<%# OrgUnitCounter %>" value="<%# Eval("OrgUnitID") %>" /><input type="hidden" name="OrgUnit<%# OrgUnitCounter %>" value="<%# Eval("OrgUnit") %>" /> <%# Eval("OrgUnit") %> </ItemTemplate></asp:Repeater>
+	<asp:PlaceHolder id="UserDoesNotHaveAnOrgUnitPlaceHolder" runat="server"><input type="text" size="4" name="OrgUnitID1" /><input type="hidden" name="OrgUnit1" value="new" /></asp:PlaceHolder></td></tr></asp:PlaceHolder>
+<tr><td>Phone numbers</td><td><asp:Repeater id="PhoneNumberRepeater" runat="server" EnableViewState="false"><ItemTemplate><p><input type="text" name="PhoneNumber<%# PhoneNumberCounter %>" value="<%# ConvertPhoneNumber(Eval("PhoneNumber")) %>" /> ext. <input type="text" size="5" name="PhoneNumberExtension<%# PhoneNumberCounter %>" value="<%# Eval("Extension") %>" />
+	<input type="text" size="6" name="PhoneNumberType<%# PhoneNumberCounter %>" value="<%# Eval("PhoneType") %>" /> <%# GetPrivatePhoneNumberCheckBoxHTML((bool)Eval("PrivateNumber")) %></p></ItemTemplate></asp:Repeater>
+	<asp:PlaceHolder id="UserDoesNotHaveAnyPhoneNumbersPlaceHolder" runat="server"><p><input type="text" name="PhoneNumber1" /> ext. <input type="text" size="5" name="PhoneNumberExtension1" /><input type="hidden" name="PhoneNumberType1" value="Voice" /> Voice</p></asp:PlaceHolder>
+	<asp:PlaceHolder id="UserDoesNotHaveTTYNumberPlaceHolder" runat="server"><p><input type="text" name="PhoneNumber<%= UserDoesNotHaveTTYPhoneNumberCounter %>" /><input type="hidden" name="PhoneNumberType<%= UserDoesNotHaveTTYPhoneNumberCounter %>" value="TTY" /> TTY</p></asp:PlaceHolder>
+	<asp:PlaceHolder id="UserDoesNotHaveFaxNumberPlaceHolder" runat="server"><p><input type="text" name="PhoneNumber<%= UserDoesNotHaveFaxPhoneNumberCounter %>" /><input type="hidden" name="PhoneNumberType<%= UserDoesNotHaveFaxPhoneNumberCounter %>" value="Fax" /> Fax</p></asp:PlaceHolder></td></tr>
+</table>
+<p><asp:Button id="SubmitButton" runat="server" Text="Save" /> <asp:Button id="DeleteButton" runat="server" Text="Delete" CausesValidation="false" /> <asp:Button id="CancelButton" runat="server" Text="Cancel" CausesValidation="false" /></p>
+</asp:PlaceHolder>

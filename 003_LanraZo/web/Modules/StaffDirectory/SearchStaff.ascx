@@ -1,0 +1,13 @@
+<%@ Control Language="C#" Inherits="LanraZo.Modules.StaffDirectory.SearchStaff" %>
+<h1>Staff directory</h1>
+<p><asp:DropDownList id="TypeDropDownList" runat="server"><asp:ListItem Value="Person">Person</asp:ListItem><asp:ListItem Value="JobTitle">Job title</asp:ListItem><asp:ListItem Value="OrgUnit">Org unit</asp:ListItem><asp:ListItem Value="Location">Location</asp:ListItem><asp:ListItem Value="LocationCity">City</asp:ListItem><asp:ListItem Value="LocationAddress">Address</asp:ListItem></asp:DropDownList>
+<asp:TextBox id="SearchTextBox" runat="server" /> <label>Division <lz:CachedDropDownList id="DivisionDropDownList" runat="server" BlankOptionText="Any" /></label>
+<label>Region <asp:DropDownList id="RegionDropDownList" runat="server"><asp:ListItem Value="">Any</asp:ListItem><asp:ListItem Value="1">1</asp:ListItem><asp:ListItem Value="2">2</asp:ListItem><asp:ListItem Value="3">3</asp:ListItem></asp:DropDownList></label>
+<asp:Button id="SearchButton" runat="server" Text="Search" /></p>
+<asp:PlaceHolder id="NoResultsPlaceHolder" runat="server" Visible="false" EnableViewState="false"><p>No one matches your search.</p></asp:PlaceHolder>
+<table class="results">
+<lz:SqlRepeater id="PersonRepeater" runat="server" EnableViewState="false"><ItemTemplate><%# String.Format("<tr><td><a href=\"page.aspx?module=4&amp;type=1&amp;item={0}&amp;userid={1}\">{2}, {3}</a></td><td>{4}</td><td>{5}</td><td>{6}</td></tr>", LanraZoPage.ItemID, Eval("UserID"), Eval("LastName"), Eval("FirstName"), Eval("JobTitle"), Eval("DivisionName"), GetPhoneNumber(Container.DataItem)) %></ItemTemplate></lz:SqlRepeater>
+<lz:SqlRepeater id="JobTitleRepeater" runat="server" EnableViewState="false"><ItemTemplate><%# String.Format("<tr><td><a href=\"page.aspx?module=4&amp;type=7&amp;item={0}&amp;JobTitleID={1}\">{2}</a></td><td>{3}</td></tr>", LanraZoPage.ItemID, Eval("JobTitleID"), Eval("JobTitleName"), Eval("DivisionName")) %></ItemTemplate></lz:SqlRepeater>
+<lz:SqlRepeater id="OrgUnitRepeater" runat="server" EnableViewState="false"><ItemTemplate><%# String.Format("<tr><td><a href=\"page.aspx?module=4&amp;type=9&amp;item={0}&amp;OrgUnitID={1}\">{2}</a></td><td>{3}</td></tr>", LanraZoPage.ItemID, Eval("OrgUnitID"), Eval("OrgUnitName"), Eval("DivisionName")) %></ItemTemplate></lz:SqlRepeater>
+<lz:SqlRepeater id="LocationRepeater" runat="server" EnableViewState="false"><ItemTemplate><%# String.Format("<tr><td><a href=\"page.aspx?module=4&amp;type=8&amp;item={0}&amp;LocationID={1}\">{2}</a></td><td>{3}, {4}</td><td>{5}</td></tr>", LanraZoPage.ItemID, Eval("LocationID"), Eval("LocationName"), Eval("StreetAddress"), Eval("City"), Eval("DivisionName")) %></ItemTemplate></lz:SqlRepeater>
+</table>
