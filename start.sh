@@ -66,7 +66,8 @@ fi
 slapd -f "$RUN/slapd.conf" -h "ldap://127.0.0.1:$LDAP_PORT/" >"$RUN/slapd.log" 2>&1
 wait_for "bash -c '</dev/tcp/127.0.0.1/$LDAP_PORT'" "slapd"
 
-# The web application
+# The web application, with the ActivePDF Toolkit stand-in in place of its interop
+cp "$ROOT"/stubs/APToolkit/bin/Debug/net48/*.dll "$WEB/bin/"
 sed -i "s/127\.0\.0\.1,[0-9]*;/127.0.0.1,$SQL_PORT;/g" "$WEB/Web.config"
 sed -i "s/\(key=\"LdapServerPort\" value=\"\)[0-9]*/\1$LDAP_PORT/" "$WEB/Sites/Intranet/Site.config"
 fastcgi-mono-server4 /applications=/:"$WEB" /socket=tcp:127.0.0.1:"$FASTCGI_PORT" /logfile="$RUN/fastcgi.log" >"$RUN/fastcgi.out" 2>&1 &

@@ -153,3 +153,21 @@ INSERT INTO UserLocation (UserID, LocationID) VALUES (1, 2), (2, 1), (5, 1), (6,
 INSERT INTO UserOrgUnit (UserID, OrgUnitID) VALUES (2, 1), (5, 2), (1, 3);
 INSERT INTO PhoneNumber (UserID, Phone, Extension, PhoneType, PrivateNumber, `Rank`) VALUES
 	(1, '3125550201', '', 'Voice', 0, 1), (2, '2175550111', '12', 'Voice', 0, 1), (2, '2175550999', '', 'Cell', 1, 2), (5, '2175550112', '', 'Voice', 0, 1);
+
+-- Equipment: categories, four pieces with their first locations, and a loan past its due date.
+USE TORVILIOEquipment;
+INSERT INTO Category VALUES ('MIS', 'Computer'), ('MIS', 'Printer'), ('BS', 'Furniture');
+INSERT INTO SubCategory VALUES ('MIS', 'Computer', 'Desktop'), ('MIS', 'Computer', 'Laptop'), ('BS', 'Furniture', 'Desk');
+INSERT INTO Equipment (EquipmentID, EquipmentType, CategoryType, SubCategoryType, TagNumber, SerialNumber, Manufacturer, Model, BOANumber, ConditionType) VALUES
+	(1, 'MIS', 'Computer', 'Desktop', 'a10001', 'sn-d1', 'Dell', 'OptiPlex 760', 'boa-1', 'Good'),
+	(2, 'MIS', 'Printer', '', 'a10002', 'sn-p2', 'HP', 'LaserJet 4250', 'boa-2', 'Fair'),
+	(3, 'BS', 'Furniture', 'Desk', 'b20001', 'sn-k3', 'Steelcase', 'Series 9000', '', 'Good'),
+	(4, 'MIS', 'Computer', 'Laptop', 'a10004', 'sn-l4', 'Lenovo', 'ThinkPad T400', 'boa-4', 'Good');
+INSERT INTO EquipmentTransaction (TransactionID, TransactionType, TransactionUserID, TransactionDate, AssigneeLocationCode, AssigneeLocationName,
+	AssigneeLocationStreetAddress, AssigneeLocationCity, DueDate) VALUES
+	(1, 'Add', 1, NOW() - INTERVAL 60 DAY, '123-AB-456-CD-E', 'Springfield Office', '100 Main Street', 'Springfield', NULL),
+	(2, 'Add', 1, NOW() - INTERVAL 60 DAY, '789-CH-012-LK-S', 'Chicago Office', '200 Lake Street', 'Chicago', NULL),
+	(3, 'Loan', 1, NOW() - INTERVAL 20 DAY, '123-AB-456-CD-E', 'Springfield Office', '100 Main Street', 'Springfield', CURDATE() - INTERVAL 1 DAY);
+INSERT INTO TransactionItem (TransactionID, EquipmentID, AssigneeUserID, AssigneeUserName, AssigneeName, RoomNumber) VALUES
+	(1, 1, 2, 'editor', 'Eddie Editor', '101'), (1, 2, NULL, '', '', '101'), (2, 3, 1, 'admin', 'Ada Admin', '5'), (3, 4, 4, 'grace', 'Grace Groupadmin', NULL);
+USE LanraZo;

@@ -1,0 +1,9 @@
+<%@ Control Language="C#" Inherits="LanraZo.Modules.TORVILIOEquipment.EditCategories" %>
+<h1>Categories</h1>
+<p><asp:DropDownList id="EquipmentTypeDropDownList" runat="server"><asp:ListItem Value="MIS">MIS</asp:ListItem><asp:ListItem Value="BS">Business Services</asp:ListItem></asp:DropDownList> <asp:Button id="SelectEquipmentTypeButton" runat="server" Text="Show" /></p>
+<asp:PlaceHolder id="CategoryIsNotUniquePlaceHolder" runat="server" Visible="false" EnableViewState="false"><p class="error">That category already exists.</p></asp:PlaceHolder>
+<asp:PlaceHolder id="CategoryIsBeingUsedPlaceHolder" runat="server" Visible="false" EnableViewState="false"><p class="error">Equipment is in this category. <asp:Button id="ConfirmDeleteButton" runat="server" Text="Delete it anyway" /></p></asp:PlaceHolder>
+<input type="hidden" id="CategoryToDeleteHiddenValue" runat="server" />
+<table><asp:Repeater id="CategoryRepeater" runat="server" EnableViewState="false"><ItemTemplate><tr><td><input type="hidden" name="OldCategory<%# Container.ItemIndex %>" value="<%# Container.DataItem %>" /><input type="text" name="Category<%# Container.ItemIndex %>" value="<%# Container.DataItem %>" /></td>
+<td><input type="submit" name="Save<%# Container.ItemIndex %>" value="Save" /> <input type="submit" name="Delete<%# Container.ItemIndex %>" value="Delete" /> <a href="page.aspx?module=6&amp;type=5&amp;item=<%= LanraZoPage.ItemID %>&amp;EquipmentType=<%= EquipmentTypeDropDownList.SelectedValue %>&amp;Category=<%# Server.UrlEncode((string)Container.DataItem) %>">Subcategories</a></td></tr></ItemTemplate></asp:Repeater></table>
+<p><asp:TextBox id="NewCategoryTextBox" runat="server" /> <asp:Button id="AddNewCategoryButton" runat="server" Text="Add category" /> <asp:Button id="DoneEditingButton" runat="server" Text="Done" /></p>

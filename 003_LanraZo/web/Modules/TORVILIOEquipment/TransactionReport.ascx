@@ -1,0 +1,7 @@
+<%@ Control Language="C#" Inherits="LanraZo.Modules.TORVILIOEquipment.TransactionReport" %>
+<h1>Transactions of a location code</h1>
+<p>Location code <asp:TextBox id="LocationCodeTextBox" runat="server" onchange="document.getElementById(this.id.replace('TextBox', 'HiddenValue')).value = this.value;" /><input type="hidden" id="LocationCodeHiddenValue" runat="server" />
+<asp:DropDownList id="MonthDropDownList" runat="server"><asp:ListItem>1</asp:ListItem><asp:ListItem>2</asp:ListItem><asp:ListItem>3</asp:ListItem><asp:ListItem>4</asp:ListItem><asp:ListItem>5</asp:ListItem><asp:ListItem>6</asp:ListItem><asp:ListItem>7</asp:ListItem><asp:ListItem>8</asp:ListItem><asp:ListItem>9</asp:ListItem><asp:ListItem>10</asp:ListItem><asp:ListItem>11</asp:ListItem><asp:ListItem>12</asp:ListItem></asp:DropDownList>
+<asp:TextBox id="YearTextBox" runat="server" Columns="4" /> <asp:Button id="GetTransactionsButton" runat="server" Text="Show" /></p>
+<asp:PlaceHolder id="NoTransactionsPlaceHolder" runat="server" Visible="false" EnableViewState="false"><p>No transactions that month.</p></asp:PlaceHolder>
+<table class="transactions"><asp:Repeater id="TransactionsRepeater" runat="server" EnableViewState="false"><ItemTemplate><tr><td><%# GetTransactionTypeHTML(Container.DataItem) %></td><td><%# Eval("TransactionDate", "{0:d}") %></td><td><%# Eval("OriginatingLocationName") %></td><td><%# Eval("AssigneeLocationName") %></td><td><%# Eval("ItemCount") %> items</td></tr></ItemTemplate></asp:Repeater></table>
