@@ -171,3 +171,41 @@ INSERT INTO EquipmentTransaction (TransactionID, TransactionType, TransactionUse
 INSERT INTO TransactionItem (TransactionID, EquipmentID, AssigneeUserID, AssigneeUserName, AssigneeName, RoomNumber) VALUES
 	(1, 1, 2, 'editor', 'Eddie Editor', '101'), (1, 2, NULL, '', '', '101'), (2, 3, 1, 'admin', 'Ada Admin', '5'), (3, 4, 4, 'grace', 'Grace Groupadmin', NULL);
 USE LanraZo;
+
+-- DRS MIS requests: a clerk, the module's groups (the contacts' groups have one member each),
+-- requests in several states, system requests and cost centres.
+INSERT INTO Users (UserID, UserName, Password, FirstName, LastName, DivisionID, AuthorityID) VALUES (7, 'clara', 'clara', 'Clara', 'Clerk', 20, 1);
+INSERT INTO LanraZoGroup (GroupID, Name, IsSingleMember) VALUES
+	(10, 'MIS Request Users', 0), (11, 'MIS Request School Users', 0), (12, 'MIS Request Contact', 1), (13, 'MIS Request School Contact', 1),
+	(14, 'MIS Request Administrators', 0), (15, 'MIS Request School Administrators', 0), (16, 'MIS Request Clerical', 0),
+	(17, 'MIS System Request Administrators', 0), (18, 'MIS System Request Contact', 1);
+INSERT INTO GroupMember (GroupID, UserID, IsGroupAdmin) VALUES
+	(10, 6, 0), (11, 3, 0), (12, 2, 0), (13, 4, 0), (14, 1, 0), (15, 4, 0), (16, 7, 0), (17, 1, 0), (18, 2, 0);
+USE TORVILIOEquipment;
+INSERT INTO MISRequest (RequestID, EntryDate, SubmitDate, ApprovalDate, DirectorApproval, DirectorApprovalDate, MISConfirmationDate, MISCompletionDate,
+	RequesterID, RequesterUserName, RequesterName, RequesterDivisionID, RequesterDivision, ContactID, ContactUserName, ContactName,
+	RecipientID, RecipientUserName, RecipientName, RecipientBureau, RecipientDivision, RecipientSection, RecipientAddress, RecipientCity, RecipientZipCode, RecipientPhone,
+	LocationCode, EstimatedCost, CARSAppropriationCode, StateFiscalYear, GrantFiscalYear, FundingSource, CostCenterCode, RequestDescription, Justification) VALUES
+	(1, NOW() - INTERVAL 3 DAY, NULL, NULL, '', NULL, NULL, NULL, 6, 'pat', 'Pat Phoneless', 20, 'Administration', 2, 'editor', 'Eddie Editor',
+		6, 'pat', 'Pat Phoneless', 'BFS', 'Administration', 'Budget Office', '200 Lake Street', 'Chicago', '60601', '3125550200',
+		'789-CH-012-LK-S', 45, '', '2027', '2027', 'State', '12345', 'A headset for the phone at the front desk', 'The old one broke.'),
+	(2, NOW() - INTERVAL 10 DAY, NOW() - INTERVAL 9 DAY, NULL, '', NULL, NULL, NULL, 6, 'pat', 'Pat Phoneless', 20, 'Administration', 2, 'editor', 'Eddie Editor',
+		2, 'editor', 'Eddie Editor', 'HSP', 'Field Services', 'Intake', '100 Main Street', 'Springfield', '62701', '2175550111',
+		'123-AB-456-CD-E', 1200, '500011500', '2027', '2027', 'Federal', '23456', 'A laptop and its software for the new caseworker in intake', 'Needed for field visits.'),
+	(3, NOW() - INTERVAL 30 DAY, NOW() - INTERVAL 28 DAY, NOW() - INTERVAL 27 DAY, '', NULL, NULL, NULL, 6, 'pat', 'Pat Phoneless', 20, 'Administration', 2, 'editor', 'Eddie Editor',
+		6, 'pat', 'Pat Phoneless', 'BBS', 'Administration', '', '200 Lake Street', 'Chicago', '60601', '', '', NULL, '', '2027', '2027', '', '', 'Voice mail box', ''),
+	(4, NOW() - INTERVAL 90 DAY, NOW() - INTERVAL 88 DAY, NOW() - INTERVAL 87 DAY, 'Approved', NOW() - INTERVAL 80 DAY, NOW() - INTERVAL 70 DAY, NOW() - INTERVAL 60 DAY,
+		3, 'lena', 'Lena Directory', 10, 'Field Services', 4, 'grace', 'Grace Groupadmin',
+		3, 'lena', 'Lena Directory', 'ISD', 'Field Services', '', '', 'Jacksonville', '', '', '', 300, '', '2026', '2026', '', '34567', 'Internet access for the school lab', '');
+INSERT INTO MISRequestType (RequestID, RequestType) VALUES (1, 'Phone Set'), (2, 'Hardware'), (2, 'Software'), (3, 'Voice Mail'), (4, 'Internet');
+INSERT INTO MISRequestItem (RequestID, RequestItemName, EquipmentType, CategoryType, SubCategoryType, Quantity) VALUES
+	(1, 'Headset', NULL, NULL, NULL, 1), (2, NULL, 'MIS', 'Computer', 'Laptop', 1), (2, 'Case management software', NULL, NULL, NULL, 1), (4, 'Router', NULL, NULL, NULL, 2);
+INSERT INTO SystemRequest (SystemRequestID, EntryDate, SubmitDate, ApprovedDate, MISCompletionDate, Priority, RequesterID, ContactID, RequestTitle,
+	RequestDescription, Justification, SystemRequestType, RequestedCompletionDate) VALUES
+	(1, NOW() - INTERVAL 2 DAY, NULL, NULL, NULL, '', 6, 2, 'Caseload report by office', 'A monthly count of open cases by office.', 'For the budget.', 'One-time Request', NULL),
+	(2, NOW() - INTERVAL 12 DAY, NOW() - INTERVAL 11 DAY, NULL, NULL, 'High', 6, 2, 'Nightly caseload extract', 'Extract the caseload every night.', 'Replaces a manual job.',
+		'Regularly Scheduled Production', CURDATE() + INTERVAL 30 DAY),
+	(3, NOW() - INTERVAL 60 DAY, NOW() - INTERVAL 59 DAY, NOW() - INTERVAL 55 DAY, NOW() - INTERVAL 40 DAY, 'Low', 4, 2, 'Fix the intake screen', 'The intake screen loses the date.', '',
+		'Problem Resolution', NULL);
+INSERT INTO CostCenter (Bureau, Office, CostCenterCode) VALUES ('BFS', 'Budget Office', '12345'), ('HSP', 'Field Services', '23456'), ('ISD', 'Main Campus', '34567');
+USE LanraZo;

@@ -547,7 +547,7 @@ namespace LanraZo.Modules.DRSMISRequest
 					RequesterTextBox.Text = (string) results[ "RequesterName" ];
 					RequestStatusRequesterTextBox.Text = RequesterTextBox.Text;
 					RequesterDivisionIDHiddenValue.Value = DBNull.Value == results[ "RequesterDivisionID" ] ? String.Empty : Convert.ToString( results[ "RequesterDivisionID" ] );
-					RequesterOrgUnitIDHiddenValue.Value = DBNull.Value == results[ "RequesterDivisionID" ] ? String.Empty : Convert.ToString( results[ "RequesterDivisionID" ] );
+					RequesterOrgUnitIDHiddenValue.Value = DBNull.Value == results[ "RequesterSectionID" ] ? String.Empty : Convert.ToString( results[ "RequesterSectionID" ] );
 					RequesterLocationIDHiddenValue.Value = DBNull.Value == results[ "RequesterLocationID" ] ? String.Empty : Convert.ToString( results[ "RequesterLocationID" ] );
 					RequesterDivisionHiddenValue.Value = DBNull.Value == results[ "RequesterDivision" ] ? String.Empty : Convert.ToString( results[ "RequesterDivision" ] );
 					RequesterOrgUnitTextBox.Text = DBNull.Value == results[ "RequesterSection" ] ? String.Empty : Convert.ToString( results[ "RequesterSection" ] );
@@ -561,7 +561,7 @@ namespace LanraZo.Modules.DRSMISRequest
 					ContactUserNameTextBox.Text = (string) results[ "ContactUserName" ];
 					ContactTextBox.Text = (string) results[ "ContactName" ];
 					ContactDivisionIDHiddenValue.Value = DBNull.Value == results[ "ContactDivisionID" ] ? String.Empty : Convert.ToString( results[ "ContactDivisionID" ] );
-					ContactOrgUnitIDHiddenValue.Value = DBNull.Value == results[ "ContactDivisionID" ] ? String.Empty : Convert.ToString( results[ "ContactDivisionID" ] );
+					ContactOrgUnitIDHiddenValue.Value = DBNull.Value == results[ "ContactSectionID" ] ? String.Empty : Convert.ToString( results[ "ContactSectionID" ] );
 					ContactLocationIDHiddenValue.Value = DBNull.Value == results[ "ContactLocationID" ] ? String.Empty : Convert.ToString( results[ "ContactLocationID" ] );
 					ContactDivisionHiddenValue.Value = DBNull.Value == results[ "ContactDivision" ] ? String.Empty : Convert.ToString( results[ "ContactDivision" ] );
 					ContactOrgUnitTextBox.Text = DBNull.Value == results[ "ContactSection" ] ? String.Empty : Convert.ToString( results[ "ContactSection" ] );
@@ -575,7 +575,7 @@ namespace LanraZo.Modules.DRSMISRequest
 					RecipientTextBox.Text = (string) results[ "RecipientName" ];
 					RequestStatusRecipientTextBox.Text = RecipientTextBox.Text;
 					RecipientDivisionIDHiddenValue.Value = DBNull.Value == results[ "RecipientDivisionID" ] ? String.Empty : Convert.ToString( results[ "RecipientDivisionID" ] );
-					RecipientOrgUnitIDHiddenValue.Value = DBNull.Value == results[ "RecipientDivisionID" ] ? String.Empty : Convert.ToString( results[ "RecipientDivisionID" ] );
+					RecipientOrgUnitIDHiddenValue.Value = DBNull.Value == results[ "RecipientSectionID" ] ? String.Empty : Convert.ToString( results[ "RecipientSectionID" ] );
 					RecipientLocationIDHiddenValue.Value = DBNull.Value == results[ "RecipientLocationID" ] ? String.Empty : Convert.ToString( results[ "RecipientLocationID" ] );
 					RecipientDivisionHiddenValue.Value = DBNull.Value == results[ "RecipientDivision" ] ? String.Empty : Convert.ToString( results[ "RecipientDivision" ] );
 					RecipientBureauDropDownList.SelectedIndex = RecipientBureauDropDownList.Items.IndexOf( RecipientBureauDropDownList.Items.FindByValue( Convert.ToString( results[ "RecipientBureau" ] ) ) );

@@ -343,7 +343,7 @@ public class SearchRequests : LanraZoBaseUserControl
 
     protected string GetNarrativeText(string text)
     {
-        int pos = text.LastIndexOf(" ");
+        int pos = text.Length > 24 ? text.LastIndexOf(" ", 24) : -1;
         if (pos == -1) return text;
         return text.Substring(0, pos) + (text.Length > 24 ? " ..." : "");
     }

@@ -206,7 +206,7 @@ namespace LanraZo.Modules.DRSMISRequest
 				}
 
 				writer.WriteFullBeginTag("table");
-					writer.WriteBeginTag("caption"); writer.Write("MIS Request"); writer.WriteEndTag("caption");
+					writer.WriteFullBeginTag("caption"); writer.Write("MIS Request"); writer.WriteEndTag("caption");
 					writer.WriteFullBeginTag("tr");
 
 					foreach(DataColumn column in _dataTable.Columns)
