@@ -209,3 +209,21 @@ INSERT INTO SystemRequest (SystemRequestID, EntryDate, SubmitDate, ApprovedDate,
 		'Problem Resolution', NULL);
 INSERT INTO CostCenter (Bureau, Office, CostCenterCode) VALUES ('BFS', 'Budget Office', '12345'), ('HSP', 'Field Services', '23456'), ('ISD', 'Main Campus', '34567');
 USE LanraZo;
+
+-- Surveys: the staff survey (type 10 of the Survey module), its administrators, its confirmation
+-- and cancellation pages, and two responses.
+INSERT INTO Item (ItemID, ItemTypeID, Title, Summary, Content) VALUES
+	(70, 1, 'Thank You', 'Your survey was received.', '<p>Thank you for answering the survey.</p>'),
+	(71, 1, 'Survey Cancelled', 'Your survey was not sent.', '<p>The survey was cancelled; nothing was saved.</p>');
+INSERT INTO ItemSite (ItemID, SiteID, ParentID, SectionID, Lineage, Depth, SortOrder, ScopeTypeID, Inactive, Restricted) VALUES
+	(70, 1, 1, 1, ',1,', 1, 11, 1, 0, 0), (71, 1, 1, 1, ',1,', 1, 12, 1, 0, 0);
+INSERT INTO LanraZoGroup (GroupID, Name, IsSingleMember) VALUES (20, 'Survey Administrators', 0);
+INSERT INTO GroupMember (GroupID, UserID, IsGroupAdmin) VALUES (20, 4, 1);
+USE LanraZoSurvey;
+INSERT INTO Survey (SurveyID, Name, AdminGroupID) VALUES (10, 'Staff Survey', 20);
+INSERT INTO Question (QuestionID, SurveyID, QuestionName, SortOrder, IsSummaryQuestion) VALUES
+	(1, 10, 'Office', 1, 1), (2, 10, 'Satisfaction', 2, 1), (3, 10, 'Suggestions', 3, 0);
+INSERT INTO Response (ResponseID, SurveyID, UserID, ResponseDate) VALUES (1, 10, 2, NOW() - INTERVAL 5 DAY), (2, 10, NULL, NOW() - INTERVAL 1 DAY);
+INSERT INTO Answer (ResponseID, QuestionID, AnswerText) VALUES
+	(1, 1, 'Springfield Office'), (1, 2, 'Satisfied'), (1, 3, 'More news, please.'), (2, 1, 'Chicago Office'), (2, 2, 'Very satisfied');
+USE LanraZo;

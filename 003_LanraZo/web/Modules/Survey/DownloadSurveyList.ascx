@@ -1,0 +1,5 @@
+<%@ Control Language="C#" Inherits="LanraZo.Modules.Survey.DownloadSurveyList" %>
+<h1><%= LanraZoPage.PageTitle %></h1>
+<asp:PlaceHolder id="NoSurveysPlaceHolder" runat="server" Visible="false" EnableViewState="false"><p>You administer no survey.</p></asp:PlaceHolder>
+<table class="surveys"><asp:Repeater id="SurveyRepeater" runat="server" EnableViewState="false"><ItemTemplate><tr><td><a href="page.aspx?module=<%# LanraZoPage.ModuleID %>&amp;type=<%# Eval("SurveyID") %>"><%# Eval("Name") %></a></td><td><%# Eval("ResponseCount") %> responses</td><td><a href="page.aspx?module=<%# LanraZoPage.ModuleID %>&amp;type=1&amp;SurveyID=<%# Eval("SurveyID") %>">Summary</a></td><td><a href="page.aspx?module=<%# LanraZoPage.ModuleID %>&amp;type=2&amp;surveyid=<%# Eval("SurveyID") %>">Download</a></td></tr></ItemTemplate></asp:Repeater></table>
+<asp:PlaceHolder id="ViewSurveyPlaceHolder" runat="server" Visible="false" EnableViewState="false"><asp:Literal id="ViewSurveyLiteral" runat="server" /></asp:PlaceHolder>
