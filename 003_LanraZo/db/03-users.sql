@@ -21,19 +21,26 @@ BEGIN
 	END IF;
 END //
 
+-- Whether the user name is free (a blank one where AllowBlankUserNames); when it is and UserID is
+-- NULL, adds the user.  SaveUser and SaveStaff then save the user's fields.
+CREATE PROCEDURE AddUserIfUserNameIsUnique(INOUT UserID INT, IN UserName VARCHAR(50), IN AllowBlankUserNames BOOLEAN, OUT IsUserNameUnique BOOLEAN)
+BEGIN
+	SET IsUserNameUnique = (UserName = '' AND AllowBlankUserNames) OR NOT EXISTS (SELECT 1 FROM Users u
+		WHERE u.UserName = UserName AND u.Deleted = 0 AND u.UserID <> COALESCE(UserID, 0));
+	IF IsUserNameUnique AND UserID IS NULL THEN
+		INSERT INTO Users (UserName) VALUES (NULLIF(UserName, ''));
+		SET UserID = LAST_INSERT_ID();
+	END IF;
+END //
+
 -- Adds (UserID NULL) or changes a user; the Should... flags say which fields to save.
 CREATE PROCEDURE SaveUser(INOUT UserID INT, IN AllowBlankUserNames BOOLEAN, IN UserName VARCHAR(50), IN Password VARCHAR(50),
 	IN ShouldSavePassword BOOLEAN, IN FirstName VARCHAR(50), IN MiddleInitial VARCHAR(1), IN LastName VARCHAR(50), IN Context VARCHAR(255),
 	IN ShouldSaveContext BOOLEAN, IN Phone VARCHAR(10), IN PhoneExtension VARCHAR(20), IN PhoneType VARCHAR(20), IN ShouldSavePhone BOOLEAN,
 	IN Email VARCHAR(100), IN ShouldSaveEmail BOOLEAN, OUT IsUserNameUnique BOOLEAN)
 BEGIN
-	SET IsUserNameUnique = (UserName = '' AND AllowBlankUserNames) OR NOT EXISTS (SELECT 1 FROM Users u
-		WHERE u.UserName = UserName AND u.Deleted = 0 AND u.UserID <> COALESCE(UserID, 0));
+	CALL AddUserIfUserNameIsUnique(UserID, UserName, AllowBlankUserNames, IsUserNameUnique);
 	IF IsUserNameUnique THEN
-		IF UserID IS NULL THEN
-			INSERT INTO Users (UserName) VALUES (NULLIF(UserName, ''));
-			SET UserID = LAST_INSERT_ID();
-		END IF;
 		UPDATE Users u SET u.UserName = NULLIF(UserName, ''), u.FirstName = FirstName, u.MiddleInitial = MiddleInitial, u.LastName = LastName,
 			u.Password = IF(ShouldSavePassword, Password, u.Password), u.Context = IF(ShouldSaveContext, Context, u.Context),
 			u.Phone = IF(ShouldSavePhone, COALESCE(Phone, ''), u.Phone), u.PhoneExtension = IF(ShouldSavePhone, PhoneExtension, u.PhoneExtension),

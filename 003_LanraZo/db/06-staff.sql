@@ -238,13 +238,8 @@ CREATE PROCEDURE SaveStaff(INOUT UserID INT, IN AllowBlankUserNames BOOLEAN, IN 
 	OUT IsUserNameUnique BOOLEAN)
 BEGIN
 	DECLARE i INT DEFAULT 1;
-	SET IsUserNameUnique = (UserName = '' AND AllowBlankUserNames) OR NOT EXISTS (SELECT 1 FROM Users u
-		WHERE u.UserName = UserName AND u.Deleted = 0 AND u.UserID <> COALESCE(UserID, 0));
+	CALL AddUserIfUserNameIsUnique(UserID, UserName, AllowBlankUserNames, IsUserNameUnique);
 	IF IsUserNameUnique THEN
-		IF UserID IS NULL THEN
-			INSERT INTO Users (UserName) VALUES (NULLIF(UserName, ''));
-			SET UserID = LAST_INSERT_ID();
-		END IF;
 		UPDATE Users u SET u.UserName = NULLIF(UserName, ''), u.Password = IF(ShouldSavePassword, Password, u.Password), u.FirstName = FirstName,
 			u.MiddleInitial = MiddleInitial, u.LastName = LastName, u.AuthorityID = AuthorityID, u.DivisionID = DivisionID, u.EmployeeType = EmployeeType,
 			u.Comments = Comments
