@@ -53,19 +53,26 @@ BEGIN
 	ORDER BY s.PostDate DESC, s.ItemID DESC;
 END //
 
--- The news of an item (Scope 1), a section (2) or the site (3), newest first; with
--- GetPreviousNews the news before the given one, without it the news after it.
+-- A date to the minute, rounded as SQL Server's smalldatetime rounds it.
+CREATE FUNCTION SmallDateTime(Value DATETIME) RETURNS DATETIME DETERMINISTIC
+	RETURN DATE_FORMAT(Value + INTERVAL 30 SECOND, '%Y-%m-%d %H:%i:00') //
+
+-- The news of an item (Scope 1; a news item's are its parent's), a section (2) or the site (3),
+-- newest first; with GetPreviousNews the news before the given one, without it the news after it.
+-- The post dates are compared and ordered to the minute, as the smalldatetime the control sends.
 CREATE PROCEDURE GetSideBarNews(IN SiteID INT, IN ItemID INT, IN SectionID INT, IN Scope INT, IN LastPostDate DATETIME,
 	IN LastApprovalTypeID INT, IN LastItemID INT, IN ViewInactiveItems BOOLEAN, IN GetPreviousNews BOOLEAN)
 BEGIN
+	SELECT IF(i.ItemTypeID = 0, s.ParentID, s.ItemID) INTO ItemID
+	FROM ItemSite s JOIN Item i ON i.ItemID = s.ItemID WHERE s.ItemID = ItemID AND s.SiteID = SiteID;
 	SELECT s.ItemID, i.Title, i.Summary, s.PostDate, s.ApprovalLevel AS ApprovalTypeID, s.Inactive, s.Restricted
 	FROM ItemSite s JOIN Item i ON i.ItemID = s.ItemID
 	WHERE s.SiteID = SiteID AND i.ItemTypeID = 0 AND s.Deleted = 0 AND s.ExpireDate > NOW()
 		AND (Scope = 3 OR (Scope = 2 AND s.SectionID = SectionID) OR (Scope = 1 AND s.ParentID = ItemID))
 		AND (GetPreviousNews IS NULL OR LastItemID IS NULL
-			OR (GetPreviousNews AND (s.PostDate < LastPostDate OR (s.PostDate = LastPostDate AND s.ItemID < LastItemID)))
-			OR (NOT GetPreviousNews AND (s.PostDate > LastPostDate OR (s.PostDate = LastPostDate AND s.ItemID > LastItemID))))
-	ORDER BY s.PostDate DESC, s.ItemID DESC;
+			OR (GetPreviousNews AND (SmallDateTime(s.PostDate) < LastPostDate OR (SmallDateTime(s.PostDate) = LastPostDate AND s.ItemID < LastItemID)))
+			OR (NOT GetPreviousNews AND (SmallDateTime(s.PostDate) > LastPostDate OR (SmallDateTime(s.PostDate) = LastPostDate AND s.ItemID > LastItemID))))
+	ORDER BY SmallDateTime(s.PostDate) DESC, s.ItemID DESC;
 END //
 
 -- This week's news (up to the given date) of an item, a section or the site.
@@ -114,11 +121,12 @@ BEGIN
 	ORDER BY s.SortOrder, i.Title;
 END //
 
+-- The featurettes of the item's section.
 CREATE PROCEDURE GetFeaturettes(IN SiteID INT, IN ItemID INT, IN ViewInactiveItems BOOLEAN)
 BEGIN
 	SELECT s.ItemID, i.Title, i.Summary, i.Content, s.Inactive, s.Restricted
 	FROM ItemSite s JOIN Item i ON i.ItemID = s.ItemID
-	WHERE s.SiteID = SiteID AND s.ParentID = ItemID AND i.ItemTypeID = -3 AND s.Deleted = 0
+	WHERE s.SiteID = SiteID AND s.SectionID = (SELECT p.SectionID FROM ItemSite p WHERE p.ItemID = ItemID AND p.SiteID = SiteID) AND i.ItemTypeID = -3 AND s.Deleted = 0
 		AND IsVisible(s.Inactive, s.ExpireDate, ViewInactiveItems)
 	ORDER BY s.SortOrder, i.Title;
 END //

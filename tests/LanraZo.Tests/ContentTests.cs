@@ -1,4 +1,6 @@
 using System;
+using System.Collections.Generic;
+using System.Linq;
 using System.Text.RegularExpressions;
 using Xunit;
 
@@ -62,6 +64,26 @@ namespace LanraZo.Tests
 			string editorsFirst = Part(editor.Get("page.aspx?item=6"), "newsSideBar");
 			older = Regex.Match(editorsFirst, "href=\"([^\"]*getpreviousnews=true)\"").Groups[1].Value;
 			Assert.Contains("Draft Announcement", Part(editor.Get(older.Replace("&amp;", "&")), "newsSideBar"));
+
+			// Eight news items posted at 51 seconds past the minute: paging older shows each once
+			int parent = Database.NewItem("Timed News", 1);
+			Database.Execute(string.Concat(Enumerable.Range(1, 8).Select(n => "INSERT INTO Item (ItemTypeID, Title, Summary, Content) VALUES (0, 'Timed News " + n + "', '', '');" +
+				"INSERT INTO ItemSite (ItemID, SiteID, ParentID, SectionID, Lineage, Depth, PostDate) SELECT LAST_INSERT_ID(), 1, ItemID, SectionID, CONCAT(Lineage, ItemID, ','), Depth + 1, " +
+				"DATE_FORMAT(NOW() - INTERVAL " + n + " HOUR, '%Y-%m-%d %H:%i:51') FROM ItemSite WHERE ItemID = " + parent + ";")));
+			List<string> seen = new List<string>();
+			string path = "page.aspx?item=" + parent, newsItem = null;
+			for (int pages = 0; path != null && pages < 8; pages++)
+			{
+				string bar = Part(browser.Get(path), "newsSideBar");
+				newsItem = newsItem ?? Regex.Match(bar, "item=(\\d+)\">Timed News 1<").Groups[1].Value;
+				seen.AddRange(Regex.Matches(bar, "Timed News \\d").Cast<Match>().Select(m => m.Value));
+				Match next = Regex.Match(bar, "href=\"([^\"]*getpreviousnews=true)\"");
+				path = next.Success ? next.Groups[1].Value.Replace("&amp;", "&") : null;
+			}
+			Assert.Equal(Enumerable.Range(1, 8).Select(n => "Timed News " + n), seen);
+
+			// A news item's own page shows the news of its parent
+			Assert.Contains("Timed News 2", Part(browser.Get("page.aspx?item=" + newsItem), "newsSideBar"));
 		}
 
 		[Fact]
@@ -113,6 +135,14 @@ namespace LanraZo.Tests
 
 			string aboutUs = new Browser().Get("page.aspx?item=2");
 			Assert.Contains("Accessible Forms", Part(aboutUs, "featurettes"));
+
+			// Two section pages of one section show its featurettes, whichever a visitor opens first
+			int section = Database.NewItem("Featured Section", 1), page = Database.NewItem("Featured Section Page", section);
+			Database.Execute("UPDATE Item SET ItemTypeID = 2 WHERE ItemID IN (" + section + ", " + page + "); UPDATE ItemSite SET SectionID = " + section + " WHERE ItemID IN (" + section + ", " + page + ");" +
+				"INSERT INTO Item (ItemTypeID, Title, Summary, Content) VALUES (-3, 'Section Featurette', '', '');" +
+				"INSERT INTO ItemSite (ItemID, SiteID, ParentID, SectionID, Lineage, Depth) VALUES (LAST_INSERT_ID(), 1, " + section + ", " + section + ", ',1," + section + ",', 2);");
+			Assert.Contains("Section Featurette", Part(new Browser().Get("page.aspx?item=" + page), "featurettes"));
+			Assert.Contains("Section Featurette", Part(new Browser().Get("page.aspx?item=" + section), "featurettes"));
 			string links = Regex.Match(aboutUs, "<ul class=\"links\">.*?</ul>").Value;
 			Assert.Contains("Our History</a> &ndash; Since 1917.", links);
 			Assert.DoesNotContain("Expired Notice", links);
