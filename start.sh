@@ -52,6 +52,11 @@ if [ "${FRESH:-0}" = 1 ]; then
 	done
 fi
 
+# The library folders of the sections (EditSections makes them for a section it adds)
+for section in $(mariadb --no-defaults -uroot --socket="$RUN/mariadb.sock" -N -e 'SELECT SectionID FROM LanraZo.Section'); do
+	mkdir -p "$WEB/Library/$section/images" "$WEB/Library/$section/documents"
+done
+
 # The SQL Server stand-in
 dotnet "$ROOT/stubs/SqlServer/bin/Debug/net10.0/SqlServer.dll" "$SQL_PORT" "$MARIADB_PORT" >"$RUN/sqlserver.log" 2>&1 &
 echo $! >"$RUN/sqlserver.pid"

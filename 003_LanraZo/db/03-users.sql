@@ -58,6 +58,7 @@ END //
 
 CREATE PROCEDURE GetGroupInformation(IN GroupID INT, IN UserID INT, OUT GroupName VARCHAR(255), OUT OnlyOnePersonAllowedInGroup BOOLEAN, OUT IsGroupAdmin BOOLEAN)
 BEGIN
+	SET GroupName = '', OnlyOnePersonAllowedInGroup = 0; -- a new group
 	SELECT g.Name, g.IsSingleMember INTO GroupName, OnlyOnePersonAllowedInGroup FROM LanraZoGroup g WHERE g.GroupID = GroupID;
 	SET IsGroupAdmin = EXISTS (SELECT 1 FROM GroupMember m WHERE m.GroupID = GroupID AND m.UserID = UserID AND m.IsGroupAdmin);
 	SELECT u.UserID, u.UserName, u.FirstName, u.LastName, m.IsGroupAdmin

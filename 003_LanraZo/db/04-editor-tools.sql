@@ -173,11 +173,16 @@ BEGIN
 	UPDATE ItemSite s SET s.Deleted = 0 WHERE s.ItemID = ItemID;
 END //
 
--- Gives the branch below an item (whose own lineage becomes NewLineage) its lineage and depth again.
+-- The depth of an item with this lineage (",1,5," is 2).
+CREATE FUNCTION LineageDepth(Lineage VARCHAR(255)) RETURNS INT DETERMINISTIC
+	RETURN LENGTH(Lineage) - LENGTH(REPLACE(Lineage, ',', '')) - 1 //
+
+-- Gives the branch below an item (whose own lineage becomes NewLineage) its lineage and depth again
+-- (the depth first: MariaDB's SET sees the lineage it has already changed).
 CREATE PROCEDURE SetBranchLineage(IN SiteID INT, IN ItemID INT, IN OldLineage VARCHAR(255), IN NewLineage VARCHAR(255))
 BEGIN
-	UPDATE ItemSite s SET s.Lineage = CONCAT(NewLineage, SUBSTRING(s.Lineage, LENGTH(OldLineage) + 1)),
-		s.Depth = LENGTH(CONCAT(NewLineage, SUBSTRING(s.Lineage, LENGTH(OldLineage) + 1))) - LENGTH(REPLACE(CONCAT(NewLineage, SUBSTRING(s.Lineage, LENGTH(OldLineage) + 1)), ',', '')) - 1
+	UPDATE ItemSite s SET s.Depth = LineageDepth(CONCAT(NewLineage, SUBSTRING(s.Lineage, LENGTH(OldLineage) + 1))),
+		s.Lineage = CONCAT(NewLineage, SUBSTRING(s.Lineage, LENGTH(OldLineage) + 1))
 	WHERE s.SiteID = SiteID AND s.Lineage LIKE CONCAT(OldLineage, ItemID, ',%');
 	UPDATE ItemSite s SET s.Lineage = NewLineage, s.Depth = LENGTH(NewLineage) - LENGTH(REPLACE(NewLineage, ',', '')) - 1
 	WHERE s.SiteID = SiteID AND s.ItemID = ItemID;
@@ -296,7 +301,7 @@ BEGIN
 	IF DoesItemExist AND IsItemInSite AND NOT IsItemShared AND NOT IsChildShared THEN
 		INSERT INTO ItemSite (ItemID, SiteID, ParentID, SectionID, Lineage, Depth, SortOrder, ScopeTypeID, PostDate, ExpireDate, Inactive, Restricted)
 		SELECT s.ItemID, NewSiteID, IF(s.ItemID = ItemID, NewParentID, s.ParentID), p.SectionID,
-			CONCAT(parentLineage, SUBSTRING(s.Lineage, LENGTH(itemLineage) + 1)), 0, s.SortOrder, 1, s.PostDate, s.ExpireDate, s.Inactive, s.Restricted
+			CONCAT(parentLineage, SUBSTRING(s.Lineage, LENGTH(itemLineage) + 1)), LineageDepth(CONCAT(parentLineage, SUBSTRING(s.Lineage, LENGTH(itemLineage) + 1))), s.SortOrder, 1, s.PostDate, s.ExpireDate, s.Inactive, s.Restricted
 		FROM ItemSite s JOIN ItemSite p ON p.ItemID = NewParentID AND p.SiteID = NewSiteID
 		WHERE s.SiteID = OriginalSiteID AND s.Deleted = 0 AND (s.ItemID = ItemID OR (ShareChildPages AND s.Lineage LIKE CONCAT(itemLineage, ItemID, ',%')));
 	END IF;

@@ -55,6 +55,14 @@ namespace LanraZo.Tests
 			admin.Get(dialog);
 			string tooLarge = Upload(admin, dialog, "big", new byte[300000]);
 			Assert.Matches("FileSizeIsToLargeHiddenValue\"[^>]*value=\"true\"", tooLarge);
+
+			// The seeded sections have their library folders: two files are stored and downloaded
+			dialog = "Modules/Editor/UploadToLibraryDialog.aspx?SectionID=2&Folder=documents";
+			admin.Get(dialog);
+			Upload(admin, dialog, "agenda", new byte[20]);
+			Upload(admin, dialog, "minutes", new byte[30]);
+			Assert.Equal(20, new HttpClient().GetByteArrayAsync(SiteFixture.Url + "Library/2/documents/agenda.txt").Result.Length);
+			Assert.Equal(30, new HttpClient().GetByteArrayAsync(SiteFixture.Url + "Library/2/documents/minutes.txt").Result.Length);
 		}
 
 		private static string Upload(Browser browser, string dialog, string name, byte[] file)
@@ -109,6 +117,12 @@ namespace LanraZo.Tests
 			Assert.Contains("The pages were moved.", admin.Post("SubmitButton", "ParentIDTextBox", "7", "MoveOptionDropDownList", "0", "SectionOptionDropDownList", "1"));
 			Assert.Equal(",1,7," + item + ",\t7", Database.Query("SELECT Lineage, SectionID FROM ItemSite WHERE ItemID = " + child));
 			Assert.Contains("Events</a> &gt; Mover</div>", new Browser().Get("page.aspx?item=" + item));
+
+			// Moved to a lineage of another length, the branch's depths follow it
+			int grandchild = Database.NewItem("Mover Grandchild", child);
+			admin.Get(Tool(4, item));
+			admin.Post("SubmitButton", "ParentIDTextBox", "13", "MoveOptionDropDownList", "0", "SectionOptionDropDownList", "1");
+			Assert.Equal("5\n6", Database.Query("SELECT Depth FROM ItemSite WHERE ItemID IN (" + child + ", " + grandchild + ") ORDER BY Depth"));
 		}
 
 		[Fact]
@@ -133,7 +147,9 @@ namespace LanraZo.Tests
 			Browser admin = new Browser().LogIn("admin", "admin");
 			admin.Get(Tool(14, parent));
 			Assert.Contains("The pages are shared.", admin.Post("SubmitButton", "SiteDropDownList", "100", "ItemIDTextBox", "101", "ShareChildPagesCheckBox", "on"));
-			Assert.Contains("Frequently asked questions.", new Browser().Get("page.aspx?item=102"));
+			string shared = new Browser().Get("page.aspx?item=102");
+			Assert.Contains("Frequently asked questions.", shared);
+			Assert.Matches("Intranet</a> &gt; .*About Us</a> &gt; .*Shared Here</a> &gt; .*Partner Guide</a> &gt; Partner FAQ", shared);
 			Assert.Contains("That page is already on this site.", admin.Post("SubmitButton", "SiteDropDownList", "100", "ItemIDTextBox", "101"));
 		}
 
@@ -189,6 +205,7 @@ namespace LanraZo.Tests
 			int item = Database.NewItem("Versioned", 2);
 			string version = Database.Query("INSERT INTO ItemHistory (ItemID, Title, Summary, Content, UserID, SaveDate) VALUES (" + item +
 				", 'Versioned', '', '<p>The first words.</p>', 2, NOW() - INTERVAL 1 DAY); SELECT LAST_INSERT_ID();");
+			Assert.Contains("Versioned text", new Browser().Get("page.aspx?item=" + item));
 			Browser admin = new Browser().LogIn("admin", "admin");
 			Assert.Contains("Last saved by Eddie Editor.", admin.Get(Tool(11, item)));
 			Assert.Contains("The first words.", admin.Get(Tool(10, item) + "&ItemHistoryID=" + version));
@@ -197,6 +214,7 @@ namespace LanraZo.Tests
 			Assert.Equal("?item=" + item, admin.Location.Query);
 			Assert.Contains("The first words.", admin.Html);
 			Assert.Contains("Ada Admin", admin.Get(Tool(11, item)));
+			Assert.Contains("The first words.", new Browser().Get("page.aspx?item=" + item));
 		}
 
 		[Fact]

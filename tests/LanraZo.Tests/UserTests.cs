@@ -70,6 +70,12 @@ namespace LanraZo.Tests
 			Assert.Equal("1\n4", Database.Query("SELECT UserID FROM GroupMember WHERE GroupID = 3 ORDER BY UserID"));
 
 			Assert.Contains("You may not edit this group.", grace.Get("page.aspx?module=1&type=5"));
+
+			// An administrator creates a group with two members
+			Browser admin = new Browser().LogIn("admin", "admin");
+			admin.Get("page.aspx?module=1&type=5&item=1");
+			admin.Post("SaveButton", "GroupTextBox", "New Team", "newUser2", "1", "newUser4", "1");
+			Assert.Equal("New Team\t2\nNew Team\t4", Database.Query("SELECT g.Name, m.UserID FROM LanraZoGroup g JOIN GroupMember m ON m.GroupID = g.GroupID WHERE g.GroupID = (SELECT MAX(GroupID) FROM LanraZoGroup) ORDER BY m.UserID"));
 		}
 
 		[Fact]

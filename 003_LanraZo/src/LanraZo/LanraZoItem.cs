@@ -55,7 +55,7 @@ namespace LanraZo
 		public bool HasDraft { get { return _hasDraft; } }
 		#endregion
 
-		private LanraZoItem(int itemID, int siteID)
+		internal LanraZoItem(int itemID, int siteID)
 		{
 			_itemID = itemID;
 			_siteID = siteID;

@@ -86,7 +86,8 @@ namespace LanraZo.Modules.Editor
 	public class Editor
 	{
 		/// <summary>
-		/// Saves an item's fields (a new version of the item; the old one goes to its history).
+		/// Saves an item's fields (a new version of the item; the old one goes to its history)
+		/// and takes the item out of the caches that show it.
 		/// </summary>
 		public static SaveItemReturnValues SaveItem(SqlConnection connection, int itemID, int siteID, int parentID, int typeID, int userID, int userAuthority,
 			string title, string summary, string keywords, string content, DateTime postDate, DateTime expireDate, int scopeTypeID, int approvalLevel,
@@ -130,6 +131,9 @@ namespace LanraZo.Modules.Editor
 			{
 				if (connection.State == ConnectionState.Closed) connection.Open();
 				command.ExecuteNonQuery();
+				LanraZoItem item = new LanraZoItem(itemID, siteID);
+				LanraZoItem.RemoveFromCache(item);
+				LanraZo.Modules.Content.BaseItem.RemoveFromCache(item);
 			}
 			catch (SqlException)
 			{
