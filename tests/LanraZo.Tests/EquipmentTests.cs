@@ -45,10 +45,14 @@ namespace LanraZo.Tests
 			string person = browser.Get(Equipment(0) + "&UserID=2&User=Eddie+Editor");
 			Assert.Contains("a10001", person);
 			Assert.DoesNotContain("a10002", person);
+			Assert.Matches("SearchStaffDialog.aspx\\?scriptToRun=setStaffMember'.*function setStaffMember\\(id, name\\) \\{ document.getElementById\\('[^']*UserIDHiddenValue'\\).value = id;", browser.Get(Equipment(0)).Replace("\n", ""));
+			Assert.Contains("a10001", browser.Post("SearchButton", "SearchByDropDownList", "Staff", "SearchForTextBox", "Eddie Editor", "UserIDHiddenValue", "2"));
 
 			string dialog = browser.Get("Modules/TORVILIOEquipment/SearchEquipmentDialog.aspx?SearchBy=Manufacturer&SearchFor=dell&LocationCode=123-AB-456-CD-E");
-			Assert.Contains("OptiPlex 760", dialog);
+			Assert.Contains("<a id=\"Equipment1\" href=\"#\">a10001</a></td><td>Dell</td><td>OptiPlex 760</td>", dialog);
+			Assert.Contains("window.opener.addEquipment(this.id.substring('Equipment'.length), this.textContent, cells[1].textContent, cells[2].textContent)", dialog);
 			Assert.DoesNotContain("Any location.", dialog);
+			Assert.Contains("page.aspx?module=6&amp;type=1&amp;media=dialog&amp;TagNumber=zz99999", browser.Get("Modules/TORVILIOEquipment/SearchEquipmentDialog.aspx?SearchBy=TagNumber&SearchFor=zz99999"));
 		}
 
 		[Fact]
@@ -57,6 +61,8 @@ namespace LanraZo.Tests
 			Query("DELETE FROM TransactionItem WHERE EquipmentID IN (SELECT EquipmentID FROM Equipment WHERE TagNumber = 'c30001');" +
 				"DELETE FROM Equipment WHERE TagNumber = 'c30001'");
 			Browser admin = new Browser().LogIn("admin", "admin");
+			Assert.Matches("onchange=\"setLocation\\(this.value\\);\".*function setLocation\\(code, locationID, name\\)", admin.Get(Equipment(1)).Replace("\n", ""));
+			Assert.Contains("'123-AB-456-CD-E', 1, 'Springfield Office')", admin.Get("Modules/StaffDirectory/SearchLocationCode.aspx?Search=Springfield&scriptToRun=setLocation"));
 			admin.Get(Equipment(1));
 			admin.Post(null, "EquipmentTypeDropDownList", "MIS");
 			admin.Post(null, "CategoryTypeDropDownList", "Computer");
@@ -75,6 +81,14 @@ namespace LanraZo.Tests
 			admin.Get(Equipment(1) + "&EquipmentID=" + equipmentID);
 			admin.Post("DeleteButton");
 			Assert.Equal("0", Query("SELECT COUNT(*) FROM Equipment WHERE EquipmentID = " + equipmentID));
+
+			// Added in a dialog, the new item is handed to the page that opened it
+			admin.Get(Equipment(1) + "&media=dialog&TagNumber=C30001");
+			string added = admin.Post("SaveButton", "ManufacturerTextBox", "Acer");
+			equipmentID = Query("SELECT EquipmentID FROM Equipment WHERE TagNumber = 'c30001'");
+			Assert.Matches("ShouldCloseDialogHiddenValue\"[^>]*value=\"true\"", added);
+			Assert.Matches("EquipmentIDHiddenValue\"[^>]*value=\"" + equipmentID + "\"", added);
+			Assert.Contains("window.opener.addEquipment(", added);
 		}
 
 		[Fact]
@@ -114,15 +128,22 @@ namespace LanraZo.Tests
 			Assert.Contains("Grace Groupadmin", new Browser().LogIn("admin", "admin").Get(Equipment(8)));
 
 			Browser admin = new Browser().LogIn("admin", "admin");
-			admin.Get(Equipment(2) + "&EquipmentID=2");
+			Assert.Contains("<script src=\"Modules/TORVILIOEquipment/Equipment.js\"></script>", admin.Get(Equipment(2) + "&EquipmentID=2"));
+			Assert.Contains("function addEquipment(id, tagNumber, manufacturer, model) { addEquipmentRow('<td><input type=\"text\" name=\"ReturnDate#\" /></td>'", admin.Html);
+			Assert.Contains("function addEquipmentRow(cells, id, tagNumber, manufacturer, model)", new System.Net.Http.HttpClient().GetStringAsync(SiteFixture.Url + "Modules/TORVILIOEquipment/Equipment.js").Result);
 			admin.Post("SaveButton", "ToLocationTextBox", "Training Room", "ToLocationCityTextBox", "Peoria", "AssignedToUserID", "5",
-				"AssignedToUserName", "Pat Phoneless", "DateDueTextBox", DateTime.Today.AddDays(14).ToString("MM/dd/yyyy"));
+				"AssignedToUserName", "Pat Phoneless", "DateDueTextBox", DateTime.Today.AddDays(14).ToString("MM/dd/yyyy"),
+				"EquipmentID3", "3", "TagNumber3", "b20001", "Manufacturer3", "Steelcase", "Model3", "Series 9000", "ReturnDate3", "");
 			string transactionID = Query("SELECT MAX(TransactionID) FROM EquipmentTransaction WHERE TransactionType = 'Loan'");
-			Assert.Equal("Training Room\t2", Query("SELECT AssigneeLocationName, EquipmentID FROM CurrentTransaction WHERE TransactionID = " + transactionID));
+			Assert.Equal("Training Room\t2\nTraining Room\t3", Query("SELECT AssigneeLocationName, EquipmentID FROM CurrentTransaction WHERE TransactionID = " + transactionID + " ORDER BY EquipmentID"));
+			Assert.Matches("PrintButton\"[^>]*onclick=\"return printTransaction\\(\\);\"", admin.Html);
+			Assert.Contains("PrintLoanTransaction.aspx?TransactionID=' + document.getElementById('", admin.Html);
+			Assert.DoesNotContain("<%", admin.Html);
 
 			byte[] pdf = new System.Net.Http.HttpClient().GetByteArrayAsync(SiteFixture.Url + "Modules/TORVILIOEquipment/PrintLoanTransaction.aspx?TransactionID=" + transactionID).Result;
 			Assert.Equal("Pat Phoneless", FieldValue(pdf, "ASSIGNEE"));
 			Assert.Equal("a10002", FieldValue(pdf, "ALBEDEX#1"));
+			Assert.Equal("Steelcase", FieldValue(pdf, "DESCRIPTION2"));
 
 			admin.Get(Equipment(2) + "&TransactionID=" + transactionID);
 			admin.Post("DeleteButton");
@@ -133,15 +154,23 @@ namespace LanraZo.Tests
 		public void MoveEquipmentSavesAMoveAndKeepsItOnceItsFormIsPrinted()
 		{
 			Browser admin = new Browser().LogIn("admin", "admin");
-			admin.Get(Equipment(3) + "&EquipmentID=2");
+			Assert.Contains("<input type=\"text\" size=\"4\" name=\"UserIDNew\" onchange=\"setUserName(this);\" />", admin.Get(Equipment(3) + "&EquipmentID=2"));
+			Assert.Contains("name=\"UserID#\" onchange=\"setUserName(this);\"", admin.Html);
+			string picked = Query("INSERT INTO Equipment (EquipmentType, TagNumber, Manufacturer, Model) VALUES ('MIS', 'f60001', 'Acer', 'Aspire'); SELECT LAST_INSERT_ID();");
+			string user = new Browser().PostTo("Modules/StaffDirectory/GetUserInformationProcessPage.aspx", "UserID", "2");
+			Assert.Contains("<firstname>Eddie</firstname><lastname>Editor</lastname><username>editor</username>", user);
 			admin.Post("SaveButton", "ToLocationCodeTextBox", "789-CH-012-LK-S", "ToLocationTextBox", "Chicago Office", "ToLocationCityTextBox", "Chicago",
-				"UserIDNew", "1", "UserNameNew", "Ada Admin", "RoomNumberNew", "7");
+				"UserIDNew", "1", "UserNameNew", "Ada Admin", "DHSUserNameNew", "admin", "RoomNumberNew", "7",
+				"EquipmentID" + picked, picked, "TagNumber" + picked, "f60001", "Manufacturer" + picked, "Acer", "Model" + picked, "Aspire", "UserID" + picked, "2", "UserName" + picked, "Eddie Editor", "DHSUserName" + picked, "editor", "RoomNumber" + picked, "8");
 			string transactionID = Query("SELECT MAX(TransactionID) FROM EquipmentTransaction WHERE TransactionType = 'Move'");
 			Assert.Equal("789-CH-012-LK-S\t7", Query("SELECT LocationCode, RoomNumber FROM EquipmentList WHERE EquipmentID = 2"));
+			Assert.Contains("PrintMoveTransaction.aspx?TransactionID=' + document.getElementById('", admin.Html);
+			Assert.DoesNotContain("<%", admin.Html);
 
 			byte[] pdf = new System.Net.Http.HttpClient().GetByteArrayAsync(SiteFixture.Url + "Modules/TORVILIOEquipment/PrintMoveTransaction.aspx?TransactionID=" + transactionID).Result;
 			Assert.Equal("a10002", FieldValue(pdf, "tag1"));
 			Assert.Equal("Chicago Office", FieldValue(pdf, "transofcname"));
+			Assert.Equal("editor Eddie Editor", FieldValue(pdf, "racf2"));
 
 			admin.Get(Equipment(3) + "&TransactionID=" + transactionID);
 			admin.Post("DeleteButton");

@@ -49,7 +49,9 @@ namespace LanraZo.Tests
 		[Fact]
 		public void SearchStaffDialogListsPeopleAndAnswersTheCallBackWithTheResultsOnly()
 		{
-			Assert.Contains("Editor, Eddie", new Browser().Get("Modules/StaffDirectory/SearchStaffDialog.aspx?Search=eddie&scriptToRun=pick"));
+			string dialog = new Browser().Get("Modules/StaffDirectory/SearchStaffDialog.aspx?Search=eddie&scriptToRun=pick");
+			Assert.Contains("Editor, Eddie", dialog);
+			Assert.Contains("(2, 'Eddie Editor', 'editor')", dialog);
 			string callBack = new Browser().Get("Modules/StaffDirectory/SearchStaffDialog.aspx?Search=sam&IsCallBack=true");
 			Assert.StartsWith("<tr><td>", callBack.Trim());
 			Assert.Contains("Staffer, Sam", callBack);
@@ -72,8 +74,11 @@ namespace LanraZo.Tests
 			Assert.Contains("(217) 555-0123", admin.Html);
 
 			admin.Get(Staff(2) + "&UserID=" + userID);
-			admin.Post("SubmitButton", "LastNameTextBox", "Renamed");
+			Assert.Matches("<select name=\"JobTitleNew\">.*<option value=\"1\">Case Manager</option>", admin.Html);
+			admin.Post("SubmitButton", "LastNameTextBox", "Renamed", "JobTitleNew", "1");
 			Assert.Contains("Nina Renamed", admin.Html);
+			Assert.Contains("<li>Case Manager</li>", admin.Html);
+			Assert.Contains("<li>Clerk</li>", admin.Html);
 			admin.Get(Staff(2) + "&UserID=" + userID);
 			admin.Post("DeleteButton");
 			Assert.Equal("1", Database.Query("SELECT Deleted FROM Users WHERE UserID = " + userID));

@@ -250,7 +250,7 @@ namespace LanraZo.Modules.TORVILIOEquipment
 
 			if ((bool)tagNumberIsUniqueParameter.Value)
 			{
-				if (Request.QueryString["Media"] == "Dialog" && isInsert)
+				if (Request.QueryString["Media"] == "dialog" && isInsert)
 				{
 					this.ShouldCloseDialogHiddenValue.Value = "true";
 					this.EquipmentIDHiddenValue.Value = Convert.ToString(equipmentIDParameter.Value);

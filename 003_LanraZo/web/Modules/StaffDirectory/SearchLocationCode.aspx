@@ -8,7 +8,7 @@
 <p><asp:DropDownList id="SearchByDropDownList" runat="server"><asp:ListItem Value="LocationName">Location</asp:ListItem><asp:ListItem Value="LocationCode">Location code</asp:ListItem><asp:ListItem Value="Coordinator">Coordinator</asp:ListItem></asp:DropDownList>
 <asp:TextBox id="SearchForTextBox" runat="server" /> <asp:Button id="SearchButton" runat="server" Text="Find" /> <asp:Button id="CancelButton" runat="server" Text="Cancel" OnClientClick="window.close(); return false;" /></p>
 <asp:PlaceHolder id="NoMatchesPlaceHolder" runat="server" Visible="false"><p>No location code matches.</p></asp:PlaceHolder>
-<table><asp:Repeater id="SearchResultsRepeater" runat="server" EnableViewState="false"><ItemTemplate><tr><td><a href="#" onclick="window.opener[document.getElementById('JavaScriptFunctionHiddenValue').value]('<%# Eval("LocationCode") %>', <%# Eval("LocationID") %>); window.close(); return false;"><%# Eval("LocationCode") %></a></td><td><%# Eval("Description") %></td><td><%# Eval("LocationName") %>, <%# Eval("City") %></td><td><%# Eval("CoordinatorName") %></td></tr></ItemTemplate></asp:Repeater></table>
+<table><asp:Repeater id="SearchResultsRepeater" runat="server" EnableViewState="false"><ItemTemplate><tr><td><a href="#" onclick="window.opener[document.getElementById('JavaScriptFunctionHiddenValue').value]('<%# Eval("LocationCode") %>', <%# Eval("LocationID") %>, '<%# Eval("LocationName") %>'); window.close(); return false;"><%# Eval("LocationCode") %></a></td><td><%# Eval("Description") %></td><td><%# Eval("LocationName") %>, <%# Eval("City") %></td><td><%# Eval("CoordinatorName") %></td></tr></ItemTemplate></asp:Repeater></table>
 </form>
 </body>
 </html>
