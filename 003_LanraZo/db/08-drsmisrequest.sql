@@ -92,7 +92,8 @@ BEGIN
 END //
 
 -- Adds (RequestID NULL) or saves a request; WasRequestSubmitted submits it.  The items come as
--- <root><item equipmenttype categorytype subcategorytype quantity/><item requestitemname quantity/></root>.
+-- <root><item equipmenttype categorytype subcategorytype quantity/><item requestitemname quantity/></root>;
+-- an equipment item with no category is named by its type.
 CREATE PROCEDURE SaveRequest(INOUT RequestID INT,
 	IN RequesterID INT, IN RequesterDivisionID INT, IN RequesterSectionID INT, IN RequesterLocationID INT, IN RequesterUserName VARCHAR(50),
 	IN RequesterName VARCHAR(50), IN RequesterDivision VARCHAR(50), IN RequesterSection VARCHAR(50), IN RequesterLocation VARCHAR(50),
@@ -150,7 +151,9 @@ BEGIN
 	WHILE i <= ExtractValue(RequestItemXML, 'count(/root/item)') DO
 		SET item = CONCAT('/root/item[', i, ']/@');
 		INSERT INTO MISRequestItem (RequestID, RequestItemName, EquipmentType, CategoryType, SubCategoryType, Quantity) VALUES (RequestID,
-			NULLIF(ExtractValue(RequestItemXML, CONCAT(item, 'requestitemname')), ''), NULLIF(ExtractValue(RequestItemXML, CONCAT(item, 'equipmenttype')), ''),
+			COALESCE(NULLIF(ExtractValue(RequestItemXML, CONCAT(item, 'requestitemname')), ''),
+				IF(ExtractValue(RequestItemXML, CONCAT(item, 'categorytype')) = '', NULLIF(ExtractValue(RequestItemXML, CONCAT(item, 'equipmenttype')), ''), NULL)),
+			NULLIF(ExtractValue(RequestItemXML, CONCAT(item, 'equipmenttype')), ''),
 			NULLIF(ExtractValue(RequestItemXML, CONCAT(item, 'categorytype')), ''),
 			IF(ExtractValue(RequestItemXML, CONCAT('count(/root/item[', i, ']/@subcategorytype)')) > 0, ExtractValue(RequestItemXML, CONCAT(item, 'subcategorytype')), NULL),
 			ExtractValue(RequestItemXML, CONCAT(item, 'quantity')));

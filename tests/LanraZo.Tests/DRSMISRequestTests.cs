@@ -29,12 +29,16 @@ namespace LanraZo.Tests
 			Browser pat = new Browser().LogIn("pat", "pat");
 			pat.Get(Requests(1));
 			Assert.Contains("Eddie Editor", pat.Html);
-			pat.Post("SaveButton", "RecipientTextBox", "Pat Phoneless", "RecipientBureauDropDownList", "BFS", "HardwareCheckBox", "on",
+			// Find hands the picked person to the page, which fills the person's section, division and location
+			Assert.Contains("scriptToRun=SetRecipient\" target=\"_blank\" rel=\"opener\"", pat.Html);
+			Assert.Contains("request.open('POST', 'Modules/StaffDirectory/GetUserInformationProcessPage.aspx', false);", pat.Html);
+			Assert.Contains("OrgUnitIDHiddenValue: value(orgUnit, 'orgunitid')", pat.Html);
+			pat.Post("SaveButton", "RecipientIDHiddenValue", "2", "RecipientTextBox", "Eddie Editor", "RecipientOrgUnitIDHiddenValue", "1", "RecipientBureauDropDownList", "BFS", "HardwareCheckBox", "on",
 				"Item0", "Scanner", "Quantity0", "2", "Item1", "Docking station", "Item2", "Scanner", "Quantity2", "1",
 				"Item3", "Laptop", "EquipmentType3", "MIS", "CategoryType3", "Computer", "SubCategoryType3", "Laptop", "NarrativeDescriptionTextBox", "Scanners for intake");
 			string requestID = Query("SELECT MAX(RequestID) FROM MISRequest");
 			Assert.Contains("Edit Request #" + requestID, pat.Html);
-			Assert.Equal("10\t1\tHardware", Query("SELECT r.ContactDivisionID, r.ContactSectionID, t.RequestType FROM MISRequest r JOIN MISRequestType t ON t.RequestID = r.RequestID WHERE r.RequestID = " + requestID));
+			Assert.Equal("10\t1\t1\tHardware", Query("SELECT r.ContactDivisionID, r.ContactSectionID, r.RecipientSectionID, t.RequestType FROM MISRequest r JOIN MISRequestType t ON t.RequestID = r.RequestID WHERE r.RequestID = " + requestID));
 			Assert.Equal("/Computer/Laptop/1;Docking station///1;Scanner///3", Query("SELECT GROUP_CONCAT(CONCAT_WS('/', COALESCE(RequestItemName, ''), COALESCE(CategoryType, ''), COALESCE(SubCategoryType, ''), Quantity) ORDER BY RequestItemName SEPARATOR ';') FROM MISRequestItem WHERE RequestID = " + requestID));
 
 			pat.Get(Requests(1) + "&RequestID=" + requestID);
@@ -44,12 +48,29 @@ namespace LanraZo.Tests
 			Assert.Contains("value=\"Submitted\"", submitted);
 			Assert.DoesNotContain("value=\"Save\"", submitted);
 			Assert.DoesNotContain("value=\"Save status\"", submitted);
+
+			// A school user is offered the school bureaus; an item of only a type keeps a name; the schools' contact sees the request
+			new Browser().Get("page.aspx?module=1&type=1&UpdateContext=1&UserName=lena");
+			Browser lena = new Browser();
+			lena.Get("page.aspx?module=1&type=1");
+			lena.Post("LoginButton", "UserNameTextBox", "lena", "PasswordTextBox", "lena-directory");
+			string school = lena.Get(Requests(1));
+			Assert.Contains("<option value=\"ISD\">ISD</option>", school);
+			Assert.DoesNotContain(">Admin</option>", school);
+			lena.Post("SaveButton", "RecipientBureauDropDownList", "ISD", "Item0", "Scanner", "EquipmentType0", "MIS");
+			requestID = Query("SELECT MAX(RequestID) FROM MISRequest");
+			Assert.Equal("ISD\t4\tMIS\tMIS", Query("SELECT r.RecipientBureau, r.ContactID, i.RequestItemName, i.EquipmentType FROM MISRequest r JOIN MISRequestItem i ON i.RequestID = r.RequestID WHERE r.RequestID = " + requestID));
+			Assert.Contains("name=\"Item0\" value=\"MIS\"", lena.Get(Requests(1) + "&RequestID=" + requestID));
+			lena.Post("SubmitButton");
+			Assert.Contains("RequestID=" + requestID + "\">", new Browser().LogIn("grace", "grace").Get(Requests(2) + "&RequestType=Submitted"));
+			Assert.Contains("/V(MIS)", PdfText("Modules/DRSMISRequest/PrintRequest.aspx?RequestID=" + requestID));
 		}
 
 		[Fact]
 		public void TheContactApprovesOrUnsubmitsAndTheClerkRecordsTheStatus()
 		{
-			Query("UPDATE MISRequest SET SubmitDate = NOW(), ApprovalDate = NULL, DirectorApprovalDate = NULL, MISCompletionDate = NULL, DeletedDate = NULL WHERE RequestID IN (2, 3)");
+			Query("UPDATE MISRequest SET SubmitDate = NOW(), ApprovalDate = NULL, DirectorApprovalDate = NULL, MISCompletionDate = NULL, DeletedDate = NULL WHERE RequestID IN (2, 3);" +
+				"UPDATE MISRequest SET CARSAppropriationCode = '999000111', Organization = 'Acme Schools', SubProgram = 'Pilot Program' WHERE RequestID = 2");
 			Browser editor = new Browser().LogIn("editor", "editor");
 			editor.Get(Requests(1) + "&RequestID=2");
 			editor.Post("ApproveButton");
@@ -64,6 +85,7 @@ namespace LanraZo.Tests
 			clara.Get(Requests(1) + "&RequestID=2");
 			clara.Post("RequestStatusSaveButton", "DirectorApprovalDropDownList", "Approved", "DirectorApprovalDateTextBox", "12/01/2026", "MISTaskNumberTextBox", "T-42", "ActualCostTextBox", "$1150");
 			Assert.Equal("Approved\tT-42\t1150.0000\tApproved", Query("SELECT DirectorApproval, MISTaskNumber, ActualCost, Status FROM MISRequestList WHERE RequestID = 2"));
+			Assert.Equal("999000111\tAcme Schools\tPilot Program", Query("SELECT CARSAppropriationCode, Organization, SubProgram FROM MISRequest WHERE RequestID = 2"));
 		}
 
 		[Fact]

@@ -112,6 +112,16 @@ namespace LanraZo.Code.Controls {
                 Text = controlValue;
         }
 
+        /// <summary>
+        /// In read-only mode the other text is posted under the list's own name and OnInit has
+        /// selected the "other" option for it; the list keeps that selection.
+        /// </summary>
+        protected override bool LoadPostData(string postDataKey, System.Collections.Specialized.NameValueCollection postCollection) {
+            if(Items.FindByValue(Convert.ToString(postCollection[postDataKey])) == null)
+                return false;
+            return base.LoadPostData(postDataKey, postCollection);
+        }
+
         protected override void Render(HtmlTextWriter writer) {
             if(ReadOnly) {
                 writer.WriteBeginTag("div");
