@@ -184,7 +184,7 @@ BEGIN
 	UPDATE ItemSite s SET s.Depth = LineageDepth(CONCAT(NewLineage, SUBSTRING(s.Lineage, LENGTH(OldLineage) + 1))),
 		s.Lineage = CONCAT(NewLineage, SUBSTRING(s.Lineage, LENGTH(OldLineage) + 1))
 	WHERE s.SiteID = SiteID AND s.Lineage LIKE CONCAT(OldLineage, ItemID, ',%');
-	UPDATE ItemSite s SET s.Lineage = NewLineage, s.Depth = LENGTH(NewLineage) - LENGTH(REPLACE(NewLineage, ',', '')) - 1
+	UPDATE ItemSite s SET s.Lineage = NewLineage, s.Depth = LineageDepth(NewLineage)
 	WHERE s.SiteID = SiteID AND s.ItemID = ItemID;
 END //
 
@@ -275,7 +275,7 @@ BEGIN
 			END IF;
 			INSERT INTO ItemSite (ItemID, SiteID, ParentID, SectionID, Lineage, Depth, SortOrder, ScopeTypeID, PostDate, ExpireDate, Inactive, Restricted,
 				ApprovalLevel, RequiredApprovalLevel)
-			SELECT newID, targetSite, newParent, newSection, newLineage, LENGTH(newLineage) - LENGTH(REPLACE(newLineage, ',', '')) - 1, s.SortOrder,
+			SELECT newID, targetSite, newParent, newSection, newLineage, LineageDepth(newLineage), s.SortOrder,
 				s.ScopeTypeID, s.PostDate, s.ExpireDate, s.Inactive, s.Restricted, s.ApprovalLevel, s.RequiredApprovalLevel
 			FROM ItemSite s WHERE s.ItemID = oldID AND s.SiteID = SiteID;
 			INSERT INTO CopyMap VALUES (oldID, newID, newLineage);
