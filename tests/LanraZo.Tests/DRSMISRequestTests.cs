@@ -31,6 +31,7 @@ namespace LanraZo.Tests
 			Assert.Contains("Eddie Editor", pat.Html);
 			// Find hands the picked person to the page, which fills the person's section, division and location
 			Assert.Contains("scriptToRun=SetRecipient\" target=\"_blank\" rel=\"opener\"", pat.Html);
+			Assert.Contains("CostCenterCodeTextBox\" target=\"_blank\" rel=\"opener\"", pat.Html);
 			Assert.Contains("request.open('POST', 'Modules/StaffDirectory/GetUserInformationProcessPage.aspx', false);", pat.Html);
 			Assert.Contains("OrgUnitIDHiddenValue: value(orgUnit, 'orgunitid')", pat.Html);
 			pat.Post("SaveButton", "RecipientIDHiddenValue", "2", "RecipientTextBox", "Eddie Editor", "RecipientOrgUnitIDHiddenValue", "1", "RecipientBureauDropDownList", "BFS", "HardwareCheckBox", "on",
@@ -112,6 +113,8 @@ namespace LanraZo.Tests
 			Browser pat = new Browser().LogIn("pat", "pat");
 			pat.Get(Requests(4));
 			Assert.Contains("value=\"Eddie Editor\"", pat.Html);
+			Assert.Contains("scriptToRun=SetSystemRequestRequester\" target=\"_blank\" rel=\"opener\"", pat.Html);
+			Assert.Contains("scriptToRun=SetSystemRequestContact\" target=\"_blank\" rel=\"opener\"", pat.Html);
 			Assert.DoesNotContain("PriorityTextBox", pat.Html);
 			pat.Post("SaveButton", "RequestTitleTextBox", "Office list", "RequestTypeDropDownList", "Problem Resolution", "PriorityTextBox", "High");
 			string requestID = Query("SELECT MAX(SystemRequestID) FROM SystemRequest");

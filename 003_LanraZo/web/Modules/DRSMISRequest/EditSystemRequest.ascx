@@ -9,9 +9,9 @@ function SetSystemRequestContact(userID, name) { SetSystemRequestPerson('Contact
 <table>
 <tr><td>Status</td><td><asp:TextBox id="RequestStatusTextBox" runat="server" CssClass="readonly" /> Entered <asp:TextBox id="EntryDateTextBox" runat="server" CssClass="readonly" /> Submitted <asp:TextBox id="SubmitDateTextBox" runat="server" CssClass="readonly" /> Approved <asp:TextBox id="ApprovedDateTextBox" runat="server" /></td></tr>
 <tr><td>Requester</td><td><input type="hidden" id="RequesterIDHiddenValue" runat="server" /><asp:TextBox id="RequesterTextBox" runat="server" />
-	<asp:PlaceHolder id="RequesterLookupPlaceHolder" runat="server"><a href="Modules/StaffDirectory/SearchStaffDialog.aspx?scriptToRun=SetSystemRequestRequester" target="_blank">Find</a></asp:PlaceHolder></td></tr>
+	<asp:PlaceHolder id="RequesterLookupPlaceHolder" runat="server"><a href="Modules/StaffDirectory/SearchStaffDialog.aspx?scriptToRun=SetSystemRequestRequester" target="_blank" rel="opener">Find</a></asp:PlaceHolder></td></tr>
 <tr><td>Contact</td><td><input type="hidden" id="ContactIDHiddenValue" runat="server" /><asp:TextBox id="ContactTextBox" runat="server" />
-	<asp:PlaceHolder id="ContactLookupPlaceHolder" runat="server"><a href="Modules/StaffDirectory/SearchStaffDialog.aspx?scriptToRun=SetSystemRequestContact" target="_blank">Find</a></asp:PlaceHolder></td></tr>
+	<asp:PlaceHolder id="ContactLookupPlaceHolder" runat="server"><a href="Modules/StaffDirectory/SearchStaffDialog.aspx?scriptToRun=SetSystemRequestContact" target="_blank" rel="opener">Find</a></asp:PlaceHolder></td></tr>
 <tr><td>Type</td><td><lz:ReadOnlyDropDownList id="RequestTypeDropDownList" runat="server"><asp:ListItem>One-time Request</asp:ListItem><asp:ListItem>Problem Resolution</asp:ListItem><asp:ListItem>Regularly Scheduled Production</asp:ListItem></lz:ReadOnlyDropDownList></td></tr>
 <tr><td>Title</td><td><asp:TextBox id="RequestTitleTextBox" runat="server" MaxLength="100" /></td></tr>
 <tr><td>Description</td><td><asp:TextBox id="RequestDescriptionTextArea" runat="server" TextMode="MultiLine" /></td></tr>
