@@ -67,7 +67,7 @@ END //
 
 -- Saves a group (GroupID 0 adds one) and its members from
 -- <root><insert><user id admin/></insert><update>...</update><delete><user id/></delete></root>.
-CREATE PROCEDURE SaveGroup(IN GroupID INT, IN Name VARCHAR(255), IN OnlyOnePersonAllowedInGroup BOOLEAN, IN GroupXML TEXT,
+CREATE PROCEDURE SaveGroup(INOUT GroupID INT, IN Name VARCHAR(255), IN OnlyOnePersonAllowedInGroup BOOLEAN, IN GroupXML TEXT,
 	IN NoncompatibleGroups TEXT, IN AdminOverGroups TEXT)
 BEGIN
 	DECLARE i INT DEFAULT 1;
@@ -123,10 +123,14 @@ BEGIN
 	END WHILE;
 END //
 
+-- Only an approving user with Approve authority (3) over the item or an ancestor, given to him or his groups, gives one.
 CREATE PROCEDURE InsertUserItemAuthority(IN UserID INT, IN ItemID INT, IN Authority INT, IN ApprovingUserID INT)
 BEGIN
-	DELETE FROM ItemAuthority WHERE ItemAuthority.ItemID = ItemID AND ItemAuthority.UserID = UserID;
-	INSERT INTO ItemAuthority (ItemID, UserID, Authority) VALUES (ItemID, UserID, Authority);
+	IF (SELECT MAX(a.Authority) FROM ItemSite s JOIN ItemAuthority a ON FIND_IN_SET(a.ItemID, CONCAT(s.Lineage, s.ItemID))
+		WHERE s.ItemID = ItemID AND (a.UserID = ApprovingUserID OR a.GroupID IN (SELECT m.GroupID FROM GroupMember m WHERE m.UserID = ApprovingUserID))) >= 3 THEN
+		DELETE FROM ItemAuthority WHERE ItemAuthority.ItemID = ItemID AND ItemAuthority.UserID = UserID;
+		INSERT INTO ItemAuthority (ItemID, UserID, Authority) VALUES (ItemID, UserID, Authority);
+	END IF;
 END //
 
 CREATE PROCEDURE GetSingleMemberGroupUserID(IN GroupID INT, OUT UserID INT)

@@ -27,12 +27,12 @@ BEGIN
 END //
 
 -- Best matches have the phrase or all its words in the title; more matches in the title or the content.
-CREATE PROCEDURE SearchItems(IN SiteID INT, IN ItemID INT, IN SearchInput VARCHAR(200), IN GetBestMatches BOOLEAN, IN ViewInactiveItems BOOLEAN,
+CREATE PROCEDURE SearchItems(IN SiteID INT, IN ItemID INT, IN SearchInput VARCHAR(4000), IN GetBestMatches BOOLEAN, IN ViewInactiveItems BOOLEAN,
 	IN SearchContent BOOLEAN, IN SearchNews BOOLEAN, IN SearchEvents BOOLEAN, IN SectionID INT, IN SearchCurrentBranch BOOLEAN,
 	IN Lineage VARCHAR(255), IN StartDate DATETIME, IN EndDate DATETIME)
 BEGIN
-	DECLARE phrase VARCHAR(200) DEFAULT REPLACE(REGEXP_SUBSTR(SearchInput, '"[^"]*"'), '"', '');
-	DECLARE words VARCHAR(200) DEFAULT REGEXP_REPLACE(SUBSTRING(SearchInput, LENGTH(phrase) + 3), 'FORMSOF\\(INFLECTIONAL,|\\bNEAR\\b|\\bAND\\b|\\bOR\\b|["*()]', ' ');
+	DECLARE phrase VARCHAR(4000) DEFAULT REPLACE(REGEXP_SUBSTR(SearchInput, '"[^"]*"'), '"', '');
+	DECLARE words VARCHAR(4000) DEFAULT REGEXP_REPLACE(SUBSTRING(SearchInput, LENGTH(phrase) + 3), 'FORMSOF\\(INFLECTIONAL,|\\bNEAR\\b|\\bAND\\b|\\bOR\\b|["*()]', ' ');
 	SELECT s.ItemID, i.Title, i.Summary, i.ItemTypeID, s.PostDate, c.Name AS SectionName
 	FROM ItemSite s JOIN Item i ON i.ItemID = s.ItemID JOIN Section c ON c.SectionID = s.SectionID
 	WHERE s.SiteID = SiteID AND s.Deleted = 0 AND IsVisible(s.Inactive, s.ExpireDate, ViewInactiveItems)

@@ -265,7 +265,7 @@ namespace LanraZo
 				try
 				{
 					DateTime newDate = Convert.ToDateTime(value);
-					if (newDate > MinDate && newDate < MaxDate)
+					if (newDate >= MinDate && newDate <= MaxDate)
 					{
 						return newDate;
 					}
@@ -1147,7 +1147,7 @@ namespace LanraZo
 					{
 						return newString;
 					}
-					return newString.Substring(0, max);
+					return encodeHtml ? Regex.Replace(newString.Substring(0, max), "&[^;]*$", "") : newString.Substring(0, max);     // no entity cut in half
 				}
 				catch
 				{
@@ -2010,7 +2010,7 @@ namespace LanraZo
 
 					// <base>
 					writer.WriteBeginTag("base");
-					writer.WriteAttribute("href", page.Request.Url.Scheme + "://" + page.Request.Url.Host + page.Request.Path.Replace("Page.aspx", String.Empty));
+					writer.WriteAttribute("href", page.Request.Url.Scheme + "://" + page.Request.Url.Authority + page.Request.Path.Replace("Page.aspx", String.Empty));
 					writer.Write(" />");
 
 					// custom styles

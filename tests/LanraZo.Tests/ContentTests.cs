@@ -84,6 +84,13 @@ namespace LanraZo.Tests
 
 			// A news item's own page shows the news of its parent
 			Assert.Contains("Timed News 2", Part(browser.Get("page.aspx?item=" + newsItem), "newsSideBar"));
+
+			// The side bar of another item, asked for on a page, is not kept as that page's own
+			int alphaPage = Database.NewItem("Alpha Page", 1), betaPage = Database.NewItem("Beta Page", 1);
+			Database.Execute("INSERT INTO Item (ItemTypeID, Title, Summary, Content) VALUES (0, 'Beta News', '', '');" +
+				"INSERT INTO ItemSite (ItemID, SiteID, ParentID, SectionID, Lineage, Depth) SELECT LAST_INSERT_ID(), 1, ItemID, SectionID, CONCAT(Lineage, ItemID, ','), Depth + 1 FROM ItemSite WHERE ItemID = " + betaPage);
+			Assert.Contains("Beta News", Part(browser.Get("page.aspx?item=" + alphaPage + "&newssidebar=" + betaPage), "newsSideBar"));
+			Assert.DoesNotContain("Beta News", browser.Get("page.aspx?item=" + alphaPage));
 		}
 
 		[Fact]
@@ -110,6 +117,15 @@ namespace LanraZo.Tests
 			Assert.Contains("Board Meeting", events);
 			Assert.Contains("Room 101", events);
 			Assert.DoesNotContain("Annual Conference", events);
+
+			// An event's text is shown as text
+			Database.Execute("INSERT INTO Item (ItemTypeID, Title, Summary, Content, EventStartDate, EventEndDate, EventLocation, EventContactName, EventContactEmail) VALUES " +
+				"(-1, 'Marked Event', '<i>Bring</i> food', '', CURDATE() + INTERVAL 13 HOUR, CURDATE() + INTERVAL 14 HOUR, '<b>Hall</b>', '<b>Bo</b>', 'bo@lanrazo.test\" onclick=\"x');" +
+				"INSERT INTO ItemSite (ItemID, SiteID, ParentID, SectionID, Lineage, Depth) VALUES (LAST_INSERT_ID(), 1, 7, 7, ',1,7,', 2)");
+			string marked = Part(new Browser().LogIn("editor", "editor").Get("page.aspx?item=1"), "currentEvents");
+			Assert.Contains("&lt;b&gt;Hall&lt;/b&gt;<br />", marked);
+			Assert.Contains("&lt;i&gt;Bring&lt;/i&gt; food<br /> &lt;b&gt;Bo&lt;/b&gt; ", marked);
+			Assert.Contains("href=\"mailto:bo@lanrazo.test&quot; onclick=&quot;x\"", marked);
 		}
 
 		[Fact]
@@ -123,6 +139,11 @@ namespace LanraZo.Tests
 			string later = Part(new Browser().Get("page.aspx?item=7&date=" + nextMonth.ToString("M/d/yyyy")), "eventsSideBar");
 			Assert.Contains(nextMonth.ToString("MMMM yyyy"), later);
 			Assert.DoesNotContain("Board Meeting", later);
+
+			// The calendar of another item, asked for on a page, is not kept as that page's own
+			int page = Database.NewItem("Calendar Asker", 1);
+			Assert.Contains("Board Meeting", Part(new Browser().Get("page.aspx?item=" + page + "&calendar=7"), "eventsSideBar"));
+			Assert.DoesNotContain("Board Meeting", new Browser().Get("page.aspx?item=" + page));
 		}
 
 		[Fact]

@@ -1,6 +1,7 @@
 using System;
 using System.Net.Http;
 using System.Text;
+using System.Text.RegularExpressions;
 using Xunit;
 
 namespace LanraZo.Tests
@@ -49,6 +50,7 @@ namespace LanraZo.Tests
 			Assert.Contains("value=\"Submitted\"", submitted);
 			Assert.DoesNotContain("value=\"Save\"", submitted);
 			Assert.DoesNotContain("value=\"Save status\"", submitted);
+			Assert.Contains("readonly=\"readonly\" onclick=\"return false;\" checked=\"checked\"", submitted);
 
 			// A school user is offered the school bureaus; an item of only a type keeps a name; the schools' contact sees the request
 			new Browser().Get("page.aspx?module=1&type=1&UpdateContext=1&UserName=lena");
@@ -105,6 +107,11 @@ namespace LanraZo.Tests
 			editor.Get(Requests(1) + "&RequestID=" + submitted);
 			editor.Post("DeleteButton");
 			Assert.Equal("Deleted", Query("SELECT Status FROM MISRequestList WHERE RequestID = " + submitted));
+
+			// Another person's request is not pat's to open
+			string others = Query("INSERT INTO MISRequest (RequesterID, RequesterName) VALUES (3, 'Lena Directory'); SELECT LAST_INSERT_ID();");
+			Assert.DoesNotContain("Lena Directory", pat.Get(Requests(1) + "&RequestID=" + others));
+			Assert.Equal("?module=7&type=0&item=1", pat.Location.Query);
 		}
 
 		[Fact]
@@ -121,6 +128,11 @@ namespace LanraZo.Tests
 			Assert.Equal("Office list\tProblem Resolution\t\t6\t2", Query("SELECT RequestTitle, SystemRequestType, Priority, RequesterID, ContactID FROM SystemRequest WHERE SystemRequestID = " + requestID));
 			pat.Post("SubmitButton");
 			Assert.Equal("Submitted", Query("SELECT Status FROM SystemRequestList WHERE SystemRequestID = " + requestID));
+			// Submitted, it is not pat's to delete; another person's request is not his to open
+			pat.Post(null, Regex.Match(pat.Html, "name=\"([^\"]*)DoneButton\"").Groups[1].Value + "DeleteButton", "Delete");
+			Assert.Equal("1", Query("SELECT COUNT(*) FROM SystemRequest WHERE SystemRequestID = " + requestID));
+			Assert.DoesNotContain("Fix the intake screen", pat.Get(Requests(4) + "&RequestID=3"));
+			Assert.Equal("?module=7&type=3&item=1", pat.Location.Query);
 
 			Browser admin = new Browser().LogIn("admin", "admin");
 			admin.Get(Requests(4) + "&RequestID=" + requestID);

@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Net.Http;
+using System.Text.RegularExpressions;
 using Xunit;
 
 namespace LanraZo.Tests
@@ -51,6 +52,14 @@ namespace LanraZo.Tests
 			string saved = Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../../../../003_LanraZo/web/Library/" + section + "/documents/minutes.txt"));
 			Assert.Equal(10, new FileInfo(saved).Length);
 
+			// A file that the server would run, or one out of the section's library, is not saved
+			Assert.DoesNotMatch("FileUploadedSuccessfullyHiddenValue\"[^>]*value=\"true\"", Upload(admin, dialog, "run", new byte[10], "run.aspx"));
+			Assert.False(File.Exists(Path.Combine(Path.GetDirectoryName(saved), "run.aspx")));
+			string outside = "Modules/Editor/UploadToLibraryDialog.aspx?SectionID=" + section + "&Folder=documents/../..";
+			admin.Get(outside);
+			Upload(admin, outside, "escaped", new byte[10]);
+			Assert.False(File.Exists(Path.GetFullPath(Path.Combine(Path.GetDirectoryName(saved), "../../escaped.txt"))));
+
 			dialog = "Modules/Editor/UploadToLibraryDialog.aspx?SectionID=" + section + "&Folder=images";
 			admin.Get(dialog);
 			string tooLarge = Upload(admin, dialog, "big", new byte[300000]);
@@ -65,14 +74,14 @@ namespace LanraZo.Tests
 			Assert.Equal(30, new HttpClient().GetByteArrayAsync(SiteFixture.Url + "Library/2/documents/minutes.txt").Result.Length);
 		}
 
-		private static string Upload(Browser browser, string dialog, string name, byte[] file)
+		private static string Upload(Browser browser, string dialog, string name, byte[] file, string fileName = "upload.txt")
 		{
 			MultipartFormDataContent form = new MultipartFormDataContent();
 			var fields = browser.Fields();
 			fields["FileNameTextBox"] = name;
 			fields["UploadButton"] = "Upload";
 			foreach (var field in fields) form.Add(new StringContent(field.Value), field.Key);
-			form.Add(new ByteArrayContent(file), "FileToUpload", "upload.txt");
+			form.Add(new ByteArrayContent(file), "FileToUpload", fileName);
 			return browser.Send(new HttpRequestMessage(HttpMethod.Post, SiteFixture.Url + dialog) { Content = form });
 		}
 
@@ -89,8 +98,10 @@ namespace LanraZo.Tests
 			Assert.Contains("That section ID is already in use.", admin.Post("AddSectionButton", "SectionIDTextBox", "2", "ParentIDTextBox", "1", "SectionNameTextBox", "Again"));
 
 			string row = Database.Query("SELECT COUNT(*) FROM Section WHERE SiteID = 1 AND SectionID < " + item);
-			admin.Post("Save" + row, "Name" + row, "Current Projects");
+			// A tick changed in a row that is not saved is undone
+			Assert.Contains("name=\"ShowInSearch0\" value=\"1\" checked=\"checked\"", admin.Post("Save" + row, "Name" + row, "Current Projects", "ShowInSearch0", ""));
 			Assert.Equal("Current Projects", Database.Query("SELECT Name FROM Section WHERE SectionID = " + item));
+			Assert.Contains("There is no page with that ID.", admin.Post("AddSectionButton", "SectionIDTextBox", "x", "ParentIDTextBox", "1", "SectionNameTextBox", "Bad"));
 		}
 
 		[Fact]
@@ -167,6 +178,12 @@ namespace LanraZo.Tests
 		public void RestoreDeletedItemFindsAndRestoresADeletedPage()
 		{
 			Database.Execute("UPDATE ItemSite SET Deleted = 1 WHERE ItemID = 15");
+			Browser editor = new Browser().LogIn("editor", "editor");
+			editor.Get(Tool(3, 2));
+			editor.Post("RunReportButton", "TitleTextBox", "retired");
+			editor.Post(null, "Restore0", "Restore");
+			Assert.Equal("1", Database.Query("SELECT Deleted FROM ItemSite WHERE ItemID = 15"));
+
 			Browser admin = new Browser().LogIn("admin", "admin");
 			admin.Get(Tool(3, 1));
 			Assert.Contains("Retired Page", admin.Post("RunReportButton", "TitleTextBox", "retired"));
@@ -180,9 +197,11 @@ namespace LanraZo.Tests
 		public void ApprovalToolsListAndApproveTheBranch()
 		{
 			int item = Database.NewItem("Unapproved Plan", 2);
-			Database.Execute("UPDATE ItemSite SET RequiredApprovalLevel = 1 WHERE ItemID = " + item);
+			Database.Execute("UPDATE ItemSite SET RequiredApprovalLevel = 1 WHERE ItemID = " + item + "; INSERT INTO Users (FirstName, LastName) VALUES ('<i>Ivy</i>', 'Ink');" +
+				"INSERT INTO ItemHistory (ItemID, Title, Summary, Content, UserID, SaveDate) VALUES (" + item + ", 'Unapproved Plan', '', '', LAST_INSERT_ID(), NOW())");
 			Browser admin = new Browser().LogIn("admin", "admin");
 			Assert.Contains("Unapproved Plan</a></td>", admin.Get(Tool(7, 1)));
+			Assert.Contains("&lt;i&gt;Ivy&lt;/i&gt; Ink</a>", admin.Html);
 
 			admin.Get(Tool(8, item));
 			admin.Post("SubmitButton", "ApprovalLevelDropDownList", "1", "RestrictBranchDropDownList", "1");
@@ -226,6 +245,9 @@ namespace LanraZo.Tests
 
 			admin.Get(Tool(15, 1));
 			admin.Post("ToggleEditingButton");
+			Assert.Contains("Editing is turned off.", admin.Get("page.aspx?item=3"));
+			Browser editor = new Browser().LogIn("editor", "editor");
+			editor.Post(null, Regex.Match(editor.Get(Tool(15, 2)), "name=\"([^\"]*ToggleEditingButton)\"").Groups[1].Value, "");
 			Assert.Contains("Editing is turned off.", admin.Get("page.aspx?item=3"));
 			admin.Get(Tool(15, 1));
 			admin.Post("ToggleEditingButton");

@@ -47,12 +47,15 @@ namespace LanraZo.Tests
 			Assert.DoesNotContain("a10002", person);
 			Assert.Matches("SearchStaffDialog.aspx\\?scriptToRun=setStaffMember'.*function setStaffMember\\(id, name\\) \\{ document.getElementById\\('[^']*UserIDHiddenValue'\\).value = id;", browser.Get(Equipment(0)).Replace("\n", ""));
 			Assert.Contains("a10001", browser.Post("SearchButton", "SearchByDropDownList", "Staff", "SearchForTextBox", "Eddie Editor", "UserIDHiddenValue", "2"));
+			Assert.Contains("No equipment matches", browser.Post("SearchButton", "SearchByDropDownList", "Staff", "SearchForTextBox", "Nobody", "UserIDHiddenValue", ""));
 
 			string dialog = browser.Get("Modules/TORVILIOEquipment/SearchEquipmentDialog.aspx?SearchBy=Manufacturer&SearchFor=dell&LocationCode=123-AB-456-CD-E");
 			Assert.Contains("<a id=\"Equipment1\" href=\"#\">a10001</a></td><td>Dell</td><td>OptiPlex 760</td>", dialog);
 			Assert.Contains("window.opener.addEquipment(this.id.substring('Equipment'.length), this.textContent, cells[1].textContent, cells[2].textContent)", dialog);
 			Assert.DoesNotContain("Any location.", dialog);
 			Assert.Contains("page.aspx?module=6&amp;type=1&amp;media=dialog&amp;TagNumber=zz99999", browser.Get("Modules/TORVILIOEquipment/SearchEquipmentDialog.aspx?SearchBy=TagNumber&SearchFor=zz99999"));
+			Query("DELETE FROM Equipment WHERE TagNumber = 'x<b>1'; INSERT INTO Equipment (EquipmentType, TagNumber, Manufacturer) VALUES ('MIS', 'x<b>1', 'Odd')");
+			Assert.Contains("href=\"#\">x&lt;b&gt;1</a>", browser.Get("Modules/TORVILIOEquipment/SearchEquipmentDialog.aspx?SearchBy=TagNumber&SearchFor=x%3Cb"));
 		}
 
 		[Fact]
@@ -94,21 +97,29 @@ namespace LanraZo.Tests
 		[Fact]
 		public void EditCategoriesAddsRefusesADuplicateAndAsksBeforeDeletingOneInUse()
 		{
-			Query("DELETE FROM SubCategory WHERE CategoryType = 'Scanner'; DELETE FROM Category WHERE CategoryType = 'Scanner'");
+			Query("DELETE FROM SubCategory WHERE CategoryType IN ('Scanner', 'Scan & <Copy>'); DELETE FROM Category WHERE CategoryType IN ('Scanner', 'Scan & <Copy>')");
 			Browser admin = new Browser().LogIn("admin", "admin");
 			admin.Get(Equipment(4));
 			admin.Post("AddNewCategoryButton", "NewCategoryTextBox", "Scanner");
 			Assert.Equal("MIS", Query("SELECT EquipmentType FROM Category WHERE CategoryType = 'Scanner'"));
 			Assert.Contains("That category already exists.", admin.Post("AddNewCategoryButton", "NewCategoryTextBox", "Printer"));
 
-			Assert.Contains("Equipment is in this category.", admin.Post(null, "Delete0", "Delete"));
+			// A name only typed in the box is not listed as a category
+			string asked = admin.Post(null, "Delete0", "Delete", "NewCategoryTextBox", "Phantom");
+			Assert.Contains("Equipment is in this category.", asked);
+			Assert.DoesNotMatch("OldCategory\\d+\" value=\"Phantom\"", asked);
 			Assert.Equal("1", Query("SELECT COUNT(*) FROM Category WHERE CategoryType = 'Computer'"));
 
 			admin.Get(Equipment(5) + "&EquipmentType=MIS&Category=Scanner");
 			admin.Post("AddNewSubCategoryButton", "NewSubCategoryTextBox", "Flatbed");
-			Assert.Contains("That subcategory already exists.", admin.Post("AddNewSubCategoryButton", "NewSubCategoryTextBox", "Flatbed"));
+			string again = admin.Post("AddNewSubCategoryButton", "NewSubCategoryTextBox", "Flatbed ");
+			Assert.Contains("That subcategory already exists.", again);
+			Assert.DoesNotMatch("OldSubCategory\\d+\" value=\"Flatbed \"", again);
 			Assert.Contains("Flatbed", new Browser().PostTo("Modules/TORVILIOEquipment/GetCategoryInformation.aspx", "Equipment", "MIS", "Category", "Scanner"));
 			Assert.Contains("Scanner", new Browser().PostTo("Modules/TORVILIOEquipment/GetCategoryInformation.aspx", "Equipment", "MIS"));
+			Query("INSERT INTO Category VALUES ('MIS', 'Scan & <Copy>'); INSERT INTO SubCategory VALUES ('MIS', 'Scanner', 'A <b>3</b>')");
+			Assert.Contains("<option value=\"Scan &amp; &lt;Copy&gt;\">Scan &amp; &lt;Copy&gt;</option>", new Browser().PostTo("Modules/TORVILIOEquipment/GetCategoryInformation.aspx", "Equipment", "MIS"));
+			Assert.Contains(">A &lt;b&gt;3&lt;/b&gt;</option>", new Browser().PostTo("Modules/TORVILIOEquipment/GetCategoryInformation.aspx", "Equipment", "MIS", "Category", "Scanner"));
 		}
 
 		[Fact]
@@ -148,6 +159,11 @@ namespace LanraZo.Tests
 			admin.Get(Equipment(2) + "&TransactionID=" + transactionID);
 			admin.Post("DeleteButton");
 			Assert.Equal("0", Query("SELECT COUNT(*) FROM EquipmentTransaction WHERE TransactionID = " + transactionID));
+
+			// A loan with no due date is saved with its item
+			admin.Get(Equipment(2) + "&EquipmentID=4");
+			admin.Post("SaveButton", "ToLocationTextBox", "Undated Room", "DateDueTextBox", "", "ReturnDateNew", "1/5/2027");
+			Assert.Equal("4\t1", Query("SELECT i.EquipmentID, t.DueDate IS NULL FROM EquipmentTransaction t JOIN TransactionItem i ON i.TransactionID = t.TransactionID WHERE t.AssigneeLocationName = 'Undated Room'"));
 		}
 
 		[Fact]

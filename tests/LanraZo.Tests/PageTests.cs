@@ -15,6 +15,10 @@ namespace LanraZo.Tests
 
 			Assert.Contains("<h1>Staff Handbook</h1>", html);
 			Assert.Contains("Working hours are 8:30 to 5:00.", html);
+
+			int item = Database.NewItem("Quoted Summary", 2);
+			Database.Execute("UPDATE Item SET Summary = 'Say \"hi\" <b>now</b>' WHERE ItemID = " + item);
+			Assert.Contains("content=\"Say &quot;hi&quot; &lt;b>now&lt;/b>\"", new Browser().Get("page.aspx?media=file&item=" + item));
 		}
 
 		[Fact]
@@ -51,6 +55,14 @@ namespace LanraZo.Tests
 			Assert.Equal("/page.aspx", browser.Location.AbsolutePath);
 			Assert.NotNull(browser.Cookies.GetCookies(new Uri(SiteFixture.Url))["LanraZoUser"]);
 			Assert.Contains("<h1>Old Policies</h1>", browser.Get("page.aspx?item=5"));
+
+			// A destination or referrer off this site is not followed
+			browser.Get(LOGIN + "&URL=" + Uri.EscapeDataString("http://outside.invalid/page.aspx"));
+			browser.Post("LoginButton", "UserNameTextBox", "editor", "PasswordTextBox", "editor");
+			Assert.Equal(new Uri(SiteFixture.Url).Host, browser.Location.Host);
+			browser.Get(LOGIN);
+			browser.Post("LoginButton", "UserNameTextBox", "editor", "PasswordTextBox", "editor", "ReferrerHiddenValue", "http://outside.invalid/");
+			Assert.Equal(new Uri(SiteFixture.Url).Host, browser.Location.Host);
 		}
 
 		[Fact]

@@ -93,15 +93,15 @@ namespace LanraZo.Tests
 		{
 			Assert.Throws<ApplicationException>(() => new LanraZoTypeConfig(Element("<type typeid='1'><middle /></type>")));
 			Assert.Throws<FormatException>(() => new LanraZoTypeConfig(Element("<type typeid='1' blockinheritance='1' />")));
-			Assert.Throws<InvalidCastException>(() => new LanraZoTypeConfig(Element("<type typeid='1'><!-- note --></type>")));
+			Assert.Single(new LanraZoTypeConfig(Element("<type typeid='1'><!-- note --><mainmiddle><!-- note --><control controlname='a' controlfile='a.ascx'><!-- note --></control></mainmiddle></type>")).MainMiddleControlList);
 			Assert.Equal(int.MinValue, new LanraZoTypeConfig(Element("<default />")).TypeID);
 		}
 
 		[Fact]
-		public void TheRootMustFollowTheDeclaration()
+		public void TheRootIsTheDocumentElementAndCommentsAreSkipped()
 		{
-			Assert.Throws<NullReferenceException>(() => LoadSiteConfig("<site siteid='1' sitename='a' sitetitle='b' />"));
-			Assert.Throws<InvalidCastException>(() => LoadSiteConfig("<?xml version='1.0'?><site siteid='1' sitename='a' sitetitle='b'><!-- note --></site>"));
+			Assert.Equal("a", LoadSiteConfig("<site siteid='1' sitename='a' sitetitle='b' />").SiteName);
+			Assert.Single(LoadSiteConfig("<?xml version='1.0'?><!-- note --><site siteid='1' sitename='a' sitetitle='b'><!-- note --><module moduleid='0' modulename='Content'><!-- note --></module></site>").ModuleList);
 		}
 	}
 }

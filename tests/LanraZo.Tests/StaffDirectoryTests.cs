@@ -82,6 +82,17 @@ namespace LanraZo.Tests
 			admin.Get(Staff(2) + "&UserID=" + userID);
 			admin.Post("DeleteButton");
 			Assert.Equal("1", Database.Query("SELECT Deleted FROM Users WHERE UserID = " + userID));
+
+			// An editor of another division neither saves nor deletes pat, whatever division the form names
+			Browser editor = new Browser().LogIn("editor", "editor");
+			Assert.Contains("This person is not in your division.", editor.Get(Staff(2) + "&UserID=6"));
+			string form = admin.Get(Staff(2) + "&UserID=6");
+			editor.Html = form;
+			editor.Post("SubmitButton", "DivisionID", "10", "LastNameTextBox", "Moved");
+			editor.Get(Staff(2) + "&UserID=6");
+			editor.Html = form;
+			editor.Post("DeleteButton", "DivisionID", "10");
+			Assert.Equal("20\tPhoneless\t0", Database.Query("SELECT DivisionID, LastName, Deleted FROM Users WHERE UserID = 6"));
 		}
 
 		[Fact]
@@ -110,7 +121,11 @@ namespace LanraZo.Tests
 			Assert.Contains("still has people or places", admin.Post(null, "Delete0", "Delete"));
 			admin.Post(null, "Delete2", "Delete");
 			Assert.Equal("0", Database.Query("SELECT COUNT(*) FROM Division WHERE DivisionID = 30"));
-			Assert.Contains("Only staff directory administrators", new Browser().LogIn("editor", "editor").Get(Staff(5)));
+			Browser editor = new Browser().LogIn("editor", "editor");
+			Assert.Contains("Only staff directory administrators", editor.Get(Staff(5)));
+			editor.Html = admin.Get(Staff(5));
+			editor.Post("AddDivisionButton", "DivisionIDTextBox", "31", "DivisionNameTextBox", "Sneaky");
+			Assert.Equal("0", Database.Query("SELECT COUNT(*) FROM Division WHERE DivisionID = 31"));
 		}
 
 		[Fact]
@@ -124,6 +139,15 @@ namespace LanraZo.Tests
 			Assert.Equal("10", Database.Query("SELECT DivisionID FROM JobTitle WHERE Name = 'Driver'"));
 
 			Assert.Contains("This job title is not in your division.", editor.Get(Staff(7) + "&JobTitleID=2"));
+
+			// Nor is one of a division listed after the editor's own, nor a location of it
+			Browser admin = new Browser().LogIn("admin", "admin");
+			admin.Get(Staff(5));
+			admin.Post("AddDivisionButton", "DivisionIDTextBox", "40", "DivisionNameTextBox", "Zoning");
+			string title = Database.Query("INSERT INTO JobTitle (Name, DivisionID) VALUES ('Inspector', 40); SELECT LAST_INSERT_ID();");
+			Assert.Contains("This job title is not in your division.", editor.Get(Staff(7) + "&JobTitleID=" + title));
+			string location = Database.Query("INSERT INTO Location (Name, DivisionID) VALUES ('Zoning Office', 40); SELECT LAST_INSERT_ID();");
+			Assert.Contains("This location is not in your division.", editor.Get(Staff(8) + "&LocationID=" + location));
 		}
 
 		[Fact]
@@ -148,6 +172,13 @@ namespace LanraZo.Tests
 			Assert.Contains("That org unit name is already in use.", admin.Post("SubmitButton", "OrgUnitNameTextBox", "Intake"));
 			admin.Post("SubmitButton", "OrgUnitNameTextBox", "Archives");
 			Assert.Equal("Archives\t1", Database.Query("SELECT Name, ParentID FROM OrgUnit WHERE OrgUnitID = 2"));
+
+			// Another division's org unit is shown, and kept, as not the editor's
+			Browser editor = new Browser().LogIn("editor", "editor");
+			Assert.Contains("This org unit is not in your division.", editor.Get(Staff(9) + "&OrgUnitID=3"));
+			editor.Html = admin.Get(Staff(9) + "&OrgUnitID=3");
+			editor.Post("SubmitButton", "OrgUnitNameTextBox", "Taken");
+			Assert.Equal("Budget Office", Database.Query("SELECT Name FROM OrgUnit WHERE OrgUnitID = 3"));
 		}
 
 		[Fact]

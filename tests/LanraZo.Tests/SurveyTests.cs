@@ -61,12 +61,14 @@ namespace LanraZo.Tests
 			Assert.DoesNotContain("Suggestions", summary);
 			Assert.Contains("<a href=\"?module=8&amp;type=10&amp;ResponseID=1\">1</a></th><td>Springfield Office</td>", summary);
 			Assert.Contains("You administer no survey.", new Browser().LogIn("pat", "pat").Get("page.aspx?module=8&type=1"));
+			Assert.DoesNotContain("Springfield Office", new Browser().LogIn("pat", "pat").Get("page.aspx?module=8&type=1&SurveyID=10"));
 		}
 
 		[Fact]
 		public void DownloadSurveyWritesEveryAnswerAsASpreadsheet()
 		{
-			Browser browser = new Browser();
+			Assert.DoesNotContain("Springfield Office", new Browser().Get("page.aspx?module=8&type=2&surveyid=10"));
+			Browser browser = new Browser().LogIn("grace", "grace");
 			string sheet = browser.Get("page.aspx?module=8&type=2&surveyid=10");
 			Assert.Equal("application/vnd.ms-excel", browser.Response.Content.Headers.ContentType.MediaType);
 			Assert.StartsWith("attachment; filename=Staff Survey (", string.Join(",", browser.Response.Content.Headers.GetValues("Content-Disposition")));

@@ -34,7 +34,7 @@ namespace LanraZo
 			_defaultType = null;
 			_typeList = new ArrayList();
 
-			foreach (XmlElement childNode in moduleNode.ChildNodes)
+			foreach (XmlElement childNode in moduleNode.SelectNodes("*"))
 			{
 				if (childNode.Name == "group")
 					_groupList.Add(new LanraZoGroup(Convert.ToInt32(childNode.Attributes["groupid"].Value), childNode.Attributes["groupname"].Value));

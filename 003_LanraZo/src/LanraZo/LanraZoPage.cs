@@ -452,7 +452,7 @@ namespace LanraZo
 	
 					in_Stream.Read (fileData, 0, (int)in_Stream.Length);
 
-					Cache.Add(key, Encoding.ASCII.GetString(fileData), new CacheDependency(filePath), DateTime.Now.AddDays(1), TimeSpan.Zero, CacheItemPriority.Normal, null);
+					Cache.Add(key, Encoding.UTF8.GetString(fileData), new CacheDependency(filePath), DateTime.Now.AddDays(1), TimeSpan.Zero, CacheItemPriority.Normal, null);
 				}
 				finally
 				{
@@ -481,7 +481,7 @@ namespace LanraZo
 		{
 			writer.WriteBeginTag("meta");
 			writer.WriteAttribute("name", "description");
-			writer.WriteAttribute("content", description);
+			writer.WriteAttribute("content", description, true);
 			writer.Write(" />");
 		}
 

@@ -38,14 +38,15 @@ namespace LanraZo
 		{
 			string cacheKey = siteConfigFilename;
 
-			if (HttpContext.Current.Cache[cacheKey] == null)
+			LanraZoSiteConfig siteConfig = (LanraZoSiteConfig)HttpContext.Current.Cache[cacheKey];
+			if (siteConfig == null)
 			{
-				LanraZoSiteConfig siteConfig = new LanraZoSiteConfig();
+				siteConfig = new LanraZoSiteConfig();
 				siteConfig.LoadSiteConfig(siteConfigFilename);
 				HttpContext.Current.Cache.Add(cacheKey, siteConfig, new CacheDependency(HttpContext.Current.Server.MapPath(siteConfigFilename)), Cache.NoAbsoluteExpiration, TimeSpan.Zero, CacheItemPriority.Default, null);
 			}
 
-			return (LanraZoSiteConfig)HttpContext.Current.Cache[cacheKey];
+			return siteConfig;
 		}
 		
 		private void LoadSiteConfig(string siteConfigFilename)
@@ -54,7 +55,7 @@ namespace LanraZo
 			doc.XmlResolver = null;
 			doc.Load(HttpContext.Current.Server.MapPath(siteConfigFilename));
 
-			XmlNode siteNode = doc.ChildNodes[1];
+			XmlNode siteNode = doc.DocumentElement;
 
 			_siteID = Convert.ToInt32(siteNode.Attributes["siteid"].Value);
 			_siteName = siteNode.Attributes["sitename"].Value;
@@ -62,7 +63,7 @@ namespace LanraZo
 			_settings = new NameValueCollection();
 			_moduleList = new ArrayList();
 
-			foreach (XmlElement childNode in siteNode.ChildNodes)
+			foreach (XmlElement childNode in siteNode.SelectNodes("*"))
 			{
 				if (childNode.Name == "setting")
 					_settings.Add(childNode.Attributes["key"].Value, childNode.Attributes["value"].Value);

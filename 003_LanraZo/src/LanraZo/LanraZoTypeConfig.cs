@@ -68,7 +68,7 @@ namespace LanraZo
 															(typeNode.Attributes["javascriptonload"] == null ? string.Empty : typeNode.Attributes["javascriptonload"].Value),
 															(typeNode.Attributes["blockinheritance"] != null && Convert.ToBoolean(typeNode.Attributes["blockinheritance"].Value)))
 		{
-			foreach (XmlElement containerNode in typeNode.ChildNodes)
+			foreach (XmlElement containerNode in typeNode.SelectNodes("*"))
 			{
 				if (containerNode.Name == "topleft")
 					LoadControlList(_topLeftControlList, containerNode, ref _isTopLeftContainerEmpty);
@@ -98,7 +98,7 @@ namespace LanraZo
 
 		private void LoadControlList(IList controlList, XmlElement containerNode, ref bool isContainerEmpty)
 		{
-			foreach (XmlElement controlNode in containerNode.ChildNodes)
+			foreach (XmlElement controlNode in containerNode.SelectNodes("*"))
 			{
 				if (controlNode.Name == "control")
 					controlList.Add(new LanraZoControlConfig(controlNode));

@@ -128,10 +128,6 @@ namespace LanraZo.Modules.TORVILIOEquipment
 					_subCategories.Add(Request.Form[key]);
 			}
 
-			if (this.NewSubCategoryTextBox.Text != string.Empty &&
-				!_subCategories.Contains(this.NewSubCategoryTextBox.Text))
-				_subCategories.Add(this.NewSubCategoryTextBox.Text);
-
 		}
 
 		private bool SaveSubCategory(string oldSubCategoryName, string newSubCategoryName)

@@ -56,7 +56,7 @@ namespace LanraZo.Modules.TORVILIOEquipment
 				reader = command.ExecuteReader();
 				html.Append("<select>");
 				while(reader.Read())
-					html.Append("<option value=\"" + (string)reader["SubCategoryType"] + "\">" + (string)reader["SubCategoryType"] + "</option>");
+					html.Append("<option value=\"" + HttpUtility.HtmlEncode((string)reader["SubCategoryType"]) + "\">" + HttpUtility.HtmlEncode((string)reader["SubCategoryType"]) + "</option>");
 				html.Append("</select>");
 			}
 			finally			
@@ -97,7 +97,7 @@ namespace LanraZo.Modules.TORVILIOEquipment
 				reader = command.ExecuteReader();
 				html.Append("<select>");
 				while(reader.Read())
-					html.Append("<option value=\"" + (string)reader["CategoryType"] + "\">" + (string)reader["CategoryType"] + "</option>");
+					html.Append("<option value=\"" + HttpUtility.HtmlEncode((string)reader["CategoryType"]) + "\">" + HttpUtility.HtmlEncode((string)reader["CategoryType"]) + "</option>");
 				html.Append("</select>");
 			
 			}

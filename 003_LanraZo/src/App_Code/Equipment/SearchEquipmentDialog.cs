@@ -112,9 +112,9 @@ namespace LanraZo.Modules.TORVILIOEquipment
 				throw new ApplicationException("Unable to convert parameter data to a IDataRecord");
 
 			if(!Convert.IsDBNull(record["LoanTransactionID"]))
-				return Convert.ToString(record["TagNumber"])==string.Empty?"no tag":Convert.ToString(record["TagNumber"]);
+				return Convert.ToString(record["TagNumber"])==string.Empty?"no tag":HttpUtility.HtmlEncode(Convert.ToString(record["TagNumber"]));
 			else
-				return "<a id=\"Equipment"+Convert.ToString(record["EquipmentID"])+"\" href=\"#\">"+(Convert.ToString(record["TagNumber"])==string.Empty?"no tag":Convert.ToString(record["TagNumber"]))+"</a>";
+				return "<a id=\"Equipment"+Convert.ToString(record["EquipmentID"])+"\" href=\"#\">"+(Convert.ToString(record["TagNumber"])==string.Empty?"no tag":HttpUtility.HtmlEncode(Convert.ToString(record["TagNumber"])))+"</a>";
 
 		}		
 	}

@@ -366,6 +366,9 @@ namespace LanraZo.Modules.DRSMISRequest
 			if( !IsPostBack && Utility.IsInt( Request.QueryString[ "RequestID" ] ) )
 				RequestIDHiddenValue.Value = Request.QueryString[ "RequestID" ];
 
+			if( RequestIDHiddenValue.Value != String.Empty && !_isContact && !_isClerical && !_isAdmin && !IsRequestOfUser( false ) )
+				RedirectToHomePage();
+
 			if( !IsPostBack )
 			{
 				if( RequestIDHiddenValue.Value != String.Empty )
@@ -617,6 +620,29 @@ namespace LanraZo.Modules.DRSMISRequest
 			{
 				if( results != null )
 					results.Close();
+			}
+		}
+
+		// Whether the user is the stored request's requester or contact (and, if asked, it is not submitted)
+		private bool IsRequestOfUser( bool mustBeUnsubmitted )
+		{
+			SqlCommand command = DatabaseConnection.CreateCommand();
+			command.CommandType = CommandType.StoredProcedure;
+			command.CommandText = _database + ".dbo.GetRequest";
+			command.Parameters.Add( "@RequestID", SqlDbType.Int ).Value = Convert.ToInt32( RequestIDHiddenValue.Value );
+
+			if( DatabaseConnection.State == ConnectionState.Closed )
+				DatabaseConnection.Open();
+
+			SqlDataReader results = command.ExecuteReader();
+			try
+			{
+				return results.Read() && ( Convert.ToString( results[ "RequesterID" ] ) == LanraZoUser.UserID.ToString() || Convert.ToString( results[ "ContactID" ] ) == LanraZoUser.UserID.ToString() )
+					&& ( !mustBeUnsubmitted || DBNull.Value == results[ "SubmitDate" ] );
+			}
+			finally
+			{
+				results.Close();
 			}
 		}
 
@@ -1011,6 +1037,9 @@ namespace LanraZo.Modules.DRSMISRequest
 		
 		private void DeleteButton_Click( object sender, EventArgs e )
 		{
+			if( !_isContact && !IsRequestOfUser( true ) )
+				return;
+
 			SqlCommand command = DatabaseConnection.CreateCommand();
 			command.CommandType = CommandType.StoredProcedure;
 			command.CommandText = _database + ".dbo.DeleteRequest";

@@ -84,10 +84,12 @@ namespace LanraZo.Code.Controls {
             Cache appCache = base.Page.Cache;
             IList optionItems = null;
 
-            if(appCache[CacheKey] == null) {
+            optionItems = (IList)appCache[CacheKey];
+            if(optionItems == null) {
                 IDataReader reader = null;
+                bool wasConnectionClosed = command.Connection.State == ConnectionState.Closed;
                 try {
-                    if(command.Connection.State == ConnectionState.Closed)
+                    if(wasConnectionClosed)
                         command.Connection.Open();
                     reader = command.ExecuteReader(CommandBehavior.SingleResult);
                     optionItems = new ArrayList();
@@ -97,9 +99,10 @@ namespace LanraZo.Code.Controls {
                 } finally {
                     if(reader != null)
                         reader.Close();
+                    if(wasConnectionClosed)
+                        command.Connection.Close();
                 }
-            } else
-                optionItems = (IList)appCache[CacheKey];
+            }
 
             //if we were able to create a list of options, or are able
             //to retrieve some list of options from the cache, go through

@@ -158,12 +158,13 @@ namespace LanraZo.Code.Controls {
                 writer.WriteEndTag("div");
             }
             writer.WriteLine(string.Empty);
-            writer.Indent--;
+            if(!ReadOnly)
+                writer.Indent--;
         }
 
         protected void WriteReadOnlyTextBoxAndHiddenFormField(HtmlTextWriter writer) {
-            string readOnlyDisplayValue = _otherTextBoxText.Trim() != string.Empty ? _otherTextBoxText.Trim() : SelectedItem.Text;
-            string hiddenFormFieldController = _otherTextBoxText.Trim() != string.Empty ? _otherTextBoxText.Trim() : SelectedItem.Value;
+            string readOnlyDisplayValue = _otherTextBoxText.Trim() != string.Empty || SelectedItem == null ? _otherTextBoxText.Trim() : SelectedItem.Text;
+            string hiddenFormFieldController = _otherTextBoxText.Trim() != string.Empty || SelectedItem == null ? _otherTextBoxText.Trim() : SelectedItem.Value;
 
             //input tag
             writer.WriteBeginTag("input");

@@ -31,8 +31,14 @@ namespace LanraZo.Code.Controls {
         }
 
         private void GetItemsFromFormCollection() {
+            //the last list is the add list, whose value counts only when Add was pressed
+            int listCount = 0;
+            foreach(string key in Page.Request.Form.AllKeys)
+                if(key.StartsWith(this.ClientID + "Value") == true)
+                    listCount++;
+
             foreach(string key in Page.Request.Form.AllKeys) {
-                if(key.StartsWith(this.ClientID + "Value") == true) {
+                if(key.StartsWith(this.ClientID + "Value") == true && (key != this.ClientID + "Value" + listCount || Page.Request.Form[this.ClientID + "AddButton"] != null)) {
                     if(!_selectedItems.Contains(Page.Request.Form[key]) && Page.Request.Form[key] != string.Empty) {
                         _selectedItems.Add(Page.Request.Form[key]);
                     }

@@ -42,8 +42,10 @@ namespace LanraZo.Code.Controls {
                 cssClass = cssClass.Length == 0 ? CssClass : cssClass + " " + CssClass;    
             if(cssClass.Length > 0)
 			    writer.WriteAttribute("class", cssClass);
-			if(ReadOnly)
+			if(ReadOnly) {
 				writer.WriteAttribute("readonly", "readonly");
+				writer.WriteAttribute("onclick", "return false;");     //browsers let the user toggle a readonly checkbox
+			}
 			if(Checked)
 				writer.WriteAttribute("checked", "checked");
 			if(this.AccessKey != string.Empty)

@@ -72,7 +72,7 @@ namespace LanraZo.Code.Controls {
                 return (formValue != null && formValue != string.Empty);
             else if(column.DataType == typeof(DateTime)) {
                 try {
-                    if(formValue == string.Empty)
+                    if(formValue == string.Empty || formValue == null)
                         throw new Exception();
                     return Convert.ToDateTime(formValue);
                 } catch(Exception) {
@@ -214,8 +214,8 @@ namespace LanraZo.Code.Controls {
                         sb.Append(",");
                     value = GetXMLAttributeValue(columns[x], row);
                     if(value != null && value != string.Empty) {
-                        if(value.IndexOf(",") != -1)
-                            sb.Append("\"" + value + "\"");
+                        if(value.IndexOf(",") != -1 || value.IndexOf("\"") != -1 || value.IndexOf("\n") != -1 || value.IndexOf("\r") != -1)
+                            sb.Append("\"" + value.Replace("\"", "\"\"") + "\"");
                         else
                             sb.Append(value);
                     }

@@ -90,7 +90,7 @@ namespace LanraZo {
             (controlConfigNode.Attributes["javascriptonload"] != null) ? controlConfigNode.Attributes["javascriptonload"].Value : string.Empty,
             (controlConfigNode.Attributes["media"] != null) ? Utility.GetMediaType(controlConfigNode.Attributes["media"].Value) : MediaType.All
             ) {
-            foreach (XmlElement settingConfigNode in controlConfigNode.ChildNodes) 
+            foreach (XmlElement settingConfigNode in controlConfigNode.SelectNodes("*")) 
             	if (settingConfigNode.Name == "setting")
             		if (settingConfigNode.Attributes["value"] != null)
      	       			_settings.Add(settingConfigNode.Attributes["key"].Value, settingConfigNode.Attributes["value"].Value);

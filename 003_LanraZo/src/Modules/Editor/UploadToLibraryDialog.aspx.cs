@@ -10,6 +10,7 @@ namespace LanraZo.Modules.Editor {
     public class UploadToLibraryDialog : Page {
 
         const int INVALID_SECTIONID 	= int.MinValue;     //invalid id used if section does not exist
+        static readonly string[] SERVER_FILE_EXTENSIONS = { ".aspx", ".asmx", ".ashx", ".ascx", ".asax", ".axd", ".config", ".cs", ".master", ".svc" };     //files the server would run rather than serve
         
         int _sectionID;
 
@@ -105,6 +106,9 @@ namespace LanraZo.Modules.Editor {
         void UploadFile() {
             if (FileToUpload.PostedFile.ContentLength > (IsUploadedFileAnImage() ? Convert.ToInt32(ConfigurationSettings.AppSettings["MaximumImageSizeInBytes"]) : Convert.ToInt32(ConfigurationSettings.AppSettings["MaximumDocumentSizeInBytes"])))
                 FileSizeIsToLargeHiddenValue.Value = "true";
+            else if (Array.IndexOf(SERVER_FILE_EXTENSIONS, Path.GetExtension(FileUploadName()).ToLower()) >= 0
+                || !Path.GetFullPath(FileUploadPath()).StartsWith(Path.GetFullPath(Server.MapPath("/" + ConfigurationSettings.AppSettings["LibraryPath"] + "/" + _sectionID)) + Path.DirectorySeparatorChar))
+                FileUploadedSuccessfullyHiddenValue.Value = "false";     //a file the server would run, or a path out of the section's library, is not saved
             else {
                 SavedFileNameHiddenValue.Value = FileUploadName();
                 FileToUpload.PostedFile.SaveAs(FileUploadPath());

@@ -81,7 +81,7 @@ namespace LanraZo.Modules.TORVILIOEquipment
 				else if(SearchByDropDownList.SelectedItem.Value == "Staff")
 				{
 					cmd.CommandText = _database+ ".dbo.GetEquipmentForUserID";
-					cmd.Parameters.Add("@UserID", SqlDbType.Int).Value = Convert.ToInt32(UserIDHiddenValue.Value);
+					cmd.Parameters.Add("@UserID", SqlDbType.Int).Value = Utility.GetInt(UserIDHiddenValue.Value);
 				}
 		
 				if(DatabaseConnection.State==ConnectionState.Closed)

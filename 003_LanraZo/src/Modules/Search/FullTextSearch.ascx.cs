@@ -148,7 +148,7 @@ namespace LanraZo.Modules.Search {
 
                 cmd.Parameters.Add("@SiteID", SqlDbType.Int).Value = LanraZoPage.SiteID;
                 cmd.Parameters.Add("@ItemID", SqlDbType.Int).Value = LanraZoItem.ItemID;
-                cmd.Parameters.Add("@SearchInput", SqlDbType.NVarChar, 200).Value = fullTextSearchPhrase;
+                cmd.Parameters.Add("@SearchInput", SqlDbType.NVarChar, 4000).Value = fullTextSearchPhrase;
                 cmd.Parameters.Add("@GetBestMatches", SqlDbType.Bit).Value = getBestMatches;
                 cmd.Parameters.Add("@ViewInactiveItems", SqlDbType.Bit).Value = LanraZoUser.CanViewInactiveItems;
                 cmd.Parameters.Add("@SearchContent", SqlDbType.Bit).Value = SearchContentCheckBox.Checked;

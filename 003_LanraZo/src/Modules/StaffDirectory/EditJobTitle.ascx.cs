@@ -102,6 +102,7 @@ namespace LanraZo.Modules.StaffDirectory
 			if (!Convert.IsDBNull(NameParameter.Value))
 			{
 				JobTitleNameTextBox.Text = (string) NameParameter.Value;
+				DivisionIDDropDownList.ClearSelection();
 				DivisionIDDropDownList.Items.FindByValue(DivisionIDParameter.Value.ToString()).Selected = true;
 			}
 		}

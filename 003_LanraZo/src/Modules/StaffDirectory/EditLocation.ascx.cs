@@ -193,7 +193,10 @@ namespace LanraZo.Modules.StaffDirectory
 						RegionDropDownList.Items.FindByValue(RegionParameter.Value.ToString()).Selected = true;
 
 					if (DivisionIDParameter.Value != DBNull.Value && DivisionIDDropDownList.Items.FindByValue(DivisionIDParameter.Value.ToString()) != null)
+					{
+						DivisionIDDropDownList.ClearSelection();
 						DivisionIDDropDownList.Items.FindByValue(DivisionIDParameter.Value.ToString()).Selected = true;
+					}
 				}
 			}
 			finally

@@ -151,9 +151,9 @@ namespace LanraZo.Modules.TORVILIOEquipment
 				this.DatabaseConnection.Open();
 			c.ExecuteNonQuery();
 
-			this.Manufacturer = (string)param.Value;
-			this.Model = (string)param2.Value;
-			this.TagNumber = (string)param3.Value;
+			this.Manufacturer = Convert.ToString(param.Value);
+			this.Model = Convert.ToString(param2.Value);
+			this.TagNumber = Convert.ToString(param3.Value);
 			this.FromLocationCodeTextBox.Text = Convert.IsDBNull(param4.Value) ? string.Empty : Convert.ToString(param4.Value);
 			this.FromLocationTextBox.Text = Convert.IsDBNull(param5.Value) ? string.Empty : Convert.ToString(param5.Value);
 			this.FromLocationAddressTextBox.Text = Convert.IsDBNull(param6.Value) ? string.Empty : Convert.ToString(param6.Value);
@@ -278,7 +278,7 @@ namespace LanraZo.Modules.TORVILIOEquipment
 			sb.Append("<root>");
 
 			foreach(TransactionItem t in _transactionItems)
-				sb.Append("<transactionitem equipmentid=\"" + t.EquipmentID + "\" returndate=\"" + t.ReturnDate + "\" />");
+				sb.Append("<transactionitem equipmentid=\"" + t.EquipmentID + "\" returndate=\"" + System.Security.SecurityElement.Escape(t.ReturnDate) + "\" />");
 
 			sb.Append("</root>");
 			
@@ -313,7 +313,7 @@ namespace LanraZo.Modules.TORVILIOEquipment
 			c.Parameters.Add("@AssigneeUserID", System.Data.SqlDbType.Int).Value = AssignedToUserID.Value == string.Empty ? System.DBNull.Value : (object)Convert.ToInt32(AssignedToUserID.Value);
 			c.Parameters.Add("@AssigneeUserName", System.Data.SqlDbType.VarChar, 100).Value = this.AssignedToUserName.Text.Trim();
 			
-			c.Parameters.Add("@DateDue", System.Data.SqlDbType.DateTime).Value = Convert.ToDateTime(this.DateDueTextBox.Text);
+			c.Parameters.Add("@DateDue", System.Data.SqlDbType.DateTime).Value = this.DateDueTextBox.Text.Trim() == string.Empty ? System.DBNull.Value : (object)Convert.ToDateTime(this.DateDueTextBox.Text);
 			c.Parameters.Add("@Comments", System.Data.SqlDbType.Text).Value = this.CommentsTextBox.Text.Trim();
 			c.Parameters.Add("@TransactionItemXML", System.Data.SqlDbType.Text).Value = sb.ToString();
 			if (this.DatabaseConnection.State == ConnectionState.Closed)

@@ -35,7 +35,7 @@ namespace LanraZo.Modules.Tools
 			this._dataTable.Columns.Add(new RequestFormDataColumn("OriginalName",      "Name",      "OriginalName",      String.Empty,  typeof(System.String),  false,  null));
 			this._dataTable.Columns.Add(new RequestFormDataColumn("ParentID",  "ParentID",  "ParentID",  "parentid", typeof(System.Int32),   true,  null));
 			this._dataTable.Columns.Add(new RequestFormDataColumn("ShowInSearch",  "ShowInSearch",  "ShowInSearch",  "showinsearch", typeof(System.Boolean),   false,  null));
-			this._dataTable.Columns.Add(new RequestFormDataColumn("OriginalShowInSearch",  "ShowInSearch",  "ShowInSearch", String.Empty, typeof(System.Boolean),   false,  null));
+			this._dataTable.Columns.Add(new RequestFormDataColumn("OriginalShowInSearch",  "ShowInSearch",  "OriginalShowInSearch", String.Empty, typeof(System.Boolean),   false,  null));
 		}
 
 		// Add event handlers
@@ -168,7 +168,7 @@ namespace LanraZo.Modules.Tools
 		private void AddSectionButton_Click(object sender, EventArgs e)
 		{
 			// We cannot create a section with an ID of an item that doesn't exist.
-			LanraZoItem associatedItem = LanraZoItem.GetLanraZoItem(Convert.ToInt32(this.SectionIDTextBox.Text), this.LanraZoPage.SiteID, this.LanraZoPage);
+			LanraZoItem associatedItem = LanraZoItem.GetLanraZoItem(Utility.GetInt(this.SectionIDTextBox.Text), this.LanraZoPage.SiteID, this.LanraZoPage);
 			if (!associatedItem.Exists)
 			{
 				this.ItemDoesNotExistPlaceHolder.Visible = true;
@@ -182,7 +182,7 @@ namespace LanraZo.Modules.Tools
 			command.CommandText = "dbo.InsertSection";
 			command.Parameters.Clear();
 			command.Parameters.Add("@SiteID",      SqlDbType.Int).Value = this.LanraZoPage.SiteID;
-			command.Parameters.Add("@ParentID",    SqlDbType.Int).Value = Convert.ToInt32(this.ParentIDTextBox.Text);
+			command.Parameters.Add("@ParentID",    SqlDbType.Int).Value = Utility.IsInt(this.ParentIDTextBox.Text) ? (object)Convert.ToInt32(this.ParentIDTextBox.Text) : DBNull.Value;
 			command.Parameters.Add("@SectionID",   SqlDbType.Int).Value = Convert.ToInt32(this.SectionIDTextBox.Text);
 			command.Parameters.Add("@Name",        SqlDbType.VarChar, 100).Value = this.SectionNameTextBox.Text.Trim();
 			command.Parameters.Add("@ShowInSearch",        SqlDbType.Int).Value = this.ShowInSearchCheckBox.Checked;
@@ -200,7 +200,7 @@ namespace LanraZo.Modules.Tools
 			{
 				DataRow newRow = this._dataTable.NewRow();
 				newRow["SectionID"] = Convert.ToInt32(this.SectionIDTextBox.Text);
-				newRow["ParentID"] = Convert.ToInt32(this.ParentIDTextBox.Text);
+				newRow["ParentID"] = Utility.IsInt(this.ParentIDTextBox.Text) ? (object)Convert.ToInt32(this.ParentIDTextBox.Text) : DBNull.Value;
 				newRow["Name"] = this.SectionNameTextBox.Text.Trim();
 				newRow["OriginalName"] = this.SectionNameTextBox.Text.Trim();
 				newRow["ShowInSearch"] = this.ShowInSearchCheckBox.Checked;

@@ -87,6 +87,7 @@ namespace LanraZo.Modules.Tools
 			if (this.DatabaseConnection.State == ConnectionState.Closed)
 			{ this.DatabaseConnection.Open(); }
 
+			int oldParentID = LanraZoItem.GetLanraZoItem(itemID, this.LanraZoPage.SiteID, this.LanraZoPage).ParentID;
 			command.ExecuteNonQuery();
 
 			if ((bool)doesItemExist.Value == false)
@@ -109,7 +110,7 @@ namespace LanraZo.Modules.Tools
 			// Remove the item and the parent from the cache
 			// Also remove the cached breadcrumbs and submenu for:
 			//    1) the parent being moved - it had its lineage modified, which resets the breadcrumbs 
-			//    2) the new parent - it had its submenu modified
+			//    2) the new parent and the old one - they had their submenus modified
 			this.PagesWereMovedPlaceHolder.Visible = true;
 
 			LanraZoItem itemBeingMoved = LanraZoItem.GetLanraZoItem(itemID,   this.LanraZoPage.SiteID, this.LanraZoPage);
@@ -122,6 +123,11 @@ namespace LanraZo.Modules.Tools
 			LanraZoItem.RemoveFromCache(newParentItem);
 			BaseItem.RemoveFromCache(newParentItem);
 			BreadcrumbMenu.RemoveFromCache(newParentItem, this.LanraZoPage);
+
+			LanraZoItem oldParentItem  = LanraZoItem.GetLanraZoItem(oldParentID, this.LanraZoPage.SiteID, this.LanraZoPage);
+			LanraZoItem.RemoveFromCache(oldParentItem);
+			BaseItem.RemoveFromCache(oldParentItem);
+			BreadcrumbMenu.RemoveFromCache(oldParentItem, this.LanraZoPage);
 		}
 	}
 }

@@ -27,10 +27,10 @@ namespace LanraZo.Modules.Tools
 		{
 			base.OnLoad(e);
 
-			// Check to see if a request has come in to restore an item. If so, call the proc
+			// Check to see if a request has come in to restore an item from a user with administrator authority. If so, call the proc
 			foreach (string nextKey in this.Request.Form.AllKeys)
 			{
-				if (Regex.IsMatch(nextKey, @"Restore\d+"))
+				if (Regex.IsMatch(nextKey, @"Restore\d+") && this.LanraZoPage.UserAuthority >= 5)
 				{
 					this.RestoreItem(Convert.ToInt32(Request.Form["ItemID" + nextKey.Substring("Restore".Length)]), Convert.ToInt64(Request.Form["ItemHistoryID" + nextKey.Substring("Restore".Length)]));
 					Response.Redirect("page.aspx?item=" + Request.Form["ItemID" + nextKey.Substring("Restore".Length)]); 

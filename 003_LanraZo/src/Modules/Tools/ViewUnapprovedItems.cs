@@ -137,7 +137,7 @@ namespace LanraZo.Modules.Tools
 			}
 
 			if (!Convert.IsDBNull(item.UserID))
-				return "<a href=\"" + LanraZoPage.GetUrl("StaffDirectory", "ViewStaff") + "&amp;userid=" + item.UserID + "\">" + item.FirstName + " " + item.LastName + "</a>";
+				return "<a href=\"" + LanraZoPage.GetUrl("StaffDirectory", "ViewStaff") + "&amp;userid=" + item.UserID + "\">" + Server.HtmlEncode(item.FirstName + " " + item.LastName) + "</a>";
 			else
 				return String.Empty;
 		}

@@ -23,7 +23,7 @@ namespace LanraZo.Modules.User
 				command.Parameters.Add("@UserID", SqlDbType.Int).Value = Convert.ToInt32(Request.Form["UserID"]);
 				command.Parameters.Add("@ItemID", SqlDbType.Int).Value = Convert.ToInt32(Request.Form["ItemID"]);
 				command.Parameters.Add("@Authority", SqlDbType.Int).Value = Convert.ToInt32(Request.Form["Authority"]) ;
-				command.Parameters.Add("@ApprovingUserID", SqlDbType.Int).Value = Convert.ToInt32(Request.Form["ApprovingUserID"]) ;
+				command.Parameters.Add("@ApprovingUserID", SqlDbType.Int).Value = LanraZoUser.GetLanraZoUser().UserID;
 
 				if (conn.State == ConnectionState.Closed)
 				{

@@ -121,6 +121,28 @@ namespace LanraZo.Modules.User
 			GroupMembersRepeater.Visible = !(GroupMembersRepeater.Items.Count == 0);
 		}
 
+		// Only a logged in administrator, or an admin of this group, may save it
+		private bool CanUserEditGroup()
+		{
+			if (!LanraZoUser.IsLoggedIn || _isUserInAdminGroup)
+				return _isUserInAdminGroup;
+
+			SqlCommand command = LanraZoPage.DatabaseConnection.CreateCommand();
+			command.CommandType = CommandType.StoredProcedure;
+			command.CommandText = "dbo.GetGroupInformation";
+			command.Parameters.Add("@GroupID", SqlDbType.Int).Value = _groupID;
+			command.Parameters.Add("@UserID", SqlDbType.Int).Value = LanraZoPage.LanraZoUser.UserID;
+			command.Parameters.Add("@GroupName", SqlDbType.NVarChar, 255).Direction = ParameterDirection.Output;
+			command.Parameters.Add("@OnlyOnePersonAllowedInGroup", SqlDbType.Bit).Direction = ParameterDirection.Output;
+			SqlParameter isGroupAdminParam = command.Parameters.Add("@IsGroupAdmin", SqlDbType.Bit);
+			isGroupAdminParam.Direction = ParameterDirection.Output;
+
+			if (LanraZoPage.DatabaseConnection.State == ConnectionState.Closed)
+				LanraZoPage.DatabaseConnection.Open();
+			command.ExecuteNonQuery();
+			return (bool)isGroupAdminParam.Value;
+		}
+
 		private void CancelButton_Click(object sender, EventArgs e)
 		{
 			Response.Redirect("page.aspx?item=" + LanraZoItem.ItemID);
@@ -128,6 +150,9 @@ namespace LanraZo.Modules.User
 
 		private void SaveButton_Click(object sender, EventArgs e)
 		{
+			if (!CanUserEditGroup())
+				return;
+
 			if (GroupTextBox.Text.Trim() == string.Empty)
 			{
 				GroupNameIsRequiredPlaceHolder.Visible = true;
@@ -135,6 +160,9 @@ namespace LanraZo.Modules.User
 			else
 			{
 				Save();
+				// A new group is edited further under its new ID
+				if (!Utility.IsInt(Request.QueryString["GroupID"]))
+					Response.Redirect(Request.RawUrl + "&GroupID=" + _groupID);
 				GetGroupInformation();
 			}
 		}
@@ -183,7 +211,9 @@ namespace LanraZo.Modules.User
 				command.CommandType = CommandType.StoredProcedure;
 				command.CommandText = "dbo.SaveGroup";
 				// @GroupID, @Name, @OnlyOnePersonAllowedInGroup, @GroupXML, @NoncompatibleGroups, @AdminOverGroups
-				command.Parameters.Add("@GroupID", SqlDbType.Int).Value = _groupID;
+				SqlParameter groupIDParam = command.Parameters.Add("@GroupID", SqlDbType.Int);
+				groupIDParam.Direction = ParameterDirection.InputOutput;
+				groupIDParam.Value = _groupID;
 				command.Parameters.Add("@Name", SqlDbType.NVarChar, GroupTextBox.Text.Trim().Length).Value = GroupTextBox.Text.Trim();
 				command.Parameters.Add("@OnlyOnePersonAllowedInGroup", SqlDbType.Bit).Value = OnlyOnePersonCheckBox.Checked;
 				command.Parameters.Add("@GroupXML", SqlDbType.Xml).Value = (transactionNeeded ? "<root>" + insertGroupXML.ToString() + updateGroupXML.ToString() + deleteGroupXML.ToString() + "</root>" : (object)DBNull.Value);
@@ -198,6 +228,8 @@ namespace LanraZo.Modules.User
 				NonCompatibleGroupRepeater.DataSource = dataReader;
 				NonCompatibleGroupRepeater.DataBind();
 				NonCompatibleGroupRepeater.Visible = !(NonCompatibleGroupRepeater.Items.Count == 0);
+				dataReader.Close();
+				_groupID = Convert.ToInt32(groupIDParam.Value);
 			}
 			finally
 			{

@@ -243,7 +243,7 @@ namespace LanraZo.Modules.User
 				writer.Write(" />"); writer.WriteLine();
 				writer.WriteBeginTag("select");
 				writer.WriteAttribute("name", "newAuthority" + row["UserID"]);
-				writer.WriteAttribute("title", row["FirstName"] + " " + row["LastName"] + " (" + row["UserName"] + ") Authority");
+				writer.WriteAttribute("title", row["FirstName"] + " " + row["LastName"] + " (" + row["UserName"] + ") Authority", true);
 				writer.Write(">" + writer.NewLine);
 				writer.Indent++;
 				int userAuthorityLevel = this.LanraZoPage.UserAuthority;

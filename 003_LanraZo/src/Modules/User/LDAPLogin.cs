@@ -106,13 +106,18 @@ namespace LanraZo.Modules.User {
 
 				if (Regex.IsMatch(referrerHiddenValue, "module=" + this.LanraZoSiteConfig.GetModuleID("Error").ToString() + "\\b"))
 					url = "page.aspx?item=" + this.LanraZoItem.ItemID;
-				else if ((Regex.IsMatch(referrerHiddenValue, "module=" + this.LanraZoPage.ModuleID.ToString() + "\\b") || (this.LanraZoPage.ModuleID == 0 && Regex.IsMatch(referrerHiddenValue, "module=")))
+				else if ((Regex.IsMatch(referrerHiddenValue, "module=" + this.LanraZoPage.ModuleID.ToString() + "\\b") || (this.LanraZoPage.ModuleID == 0 && !Regex.IsMatch(referrerHiddenValue, "module=")))
 					&& (Regex.IsMatch(referrerHiddenValue, "type=" + this.LanraZoPage.TypeID.ToString() + "\\b") || (this.LanraZoPage.TypeID == 0 && Regex.IsMatch(referrerHiddenValue, "type="))))
 					url = "page.aspx?item=" + this.LanraZoItem.ItemID;
 				else
 					url = ReferrerHiddenValue.Value;
 			}
 			else
+				url = "page.aspx?item=" + this.LanraZoItem.ItemID;
+
+			// Only go back to a page of this site
+			Uri target;
+			if (!Uri.TryCreate(Request.Url, url, out target) || target.Host != Request.Url.Host)
 				url = "page.aspx?item=" + this.LanraZoItem.ItemID;
 
 			Response.Redirect(url);

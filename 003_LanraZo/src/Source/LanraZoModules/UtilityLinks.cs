@@ -30,9 +30,9 @@ namespace LanraZo.Modules.Content
 
 			foreach(string currentParamName in Request.QueryString)
 			{
-				string lowerCaseParamName = currentParamName.ToLower();
+				string lowerCaseParamName = Convert.ToString(currentParamName).ToLower();
 				if(lowerCaseParamName != "item" && lowerCaseParamName != "module" && lowerCaseParamName != "type" && lowerCaseParamName != "date" && lowerCaseParamName != "media")
-					queryStringBuilder.Append("&" + currentParamName + "=" + Request.QueryString[currentParamName]);
+					queryStringBuilder.Append("&" + (currentParamName == null ? string.Empty : HttpUtility.UrlEncode(currentParamName) + "=") + HttpUtility.UrlEncode(Request.QueryString[currentParamName]));
 			}
 			
 			QueryString = Server.HtmlEncode(queryStringBuilder.ToString());

@@ -48,8 +48,8 @@ namespace LanraZo.Modules.Tools {
 			SqlCommand cmd = DatabaseConnection.CreateCommand();
 			cmd.CommandType = CommandType.StoredProcedure;
 			cmd.CommandText = "dbo.ShareItem";
-			cmd.Parameters.Add("@ItemID", SqlDbType.Int).Value = ItemIDTextBox.Text;
-			cmd.Parameters.Add("@OriginalSiteID", SqlDbType.Int).Value = SiteDropDownList.SelectedItem.Value;
+			cmd.Parameters.Add("@ItemID", SqlDbType.Int).Value = Utility.GetInt(ItemIDTextBox.Text);
+			cmd.Parameters.Add("@OriginalSiteID", SqlDbType.Int).Value = Utility.GetInt(SiteDropDownList.SelectedValue);
 			cmd.Parameters.Add("@NewSiteID", SqlDbType.Int).Value = LanraZoPage.SiteID;
 			cmd.Parameters.Add("@NewParentID", SqlDbType.Int).Value = LanraZoItem.ItemID;
 			cmd.Parameters.Add("@ShareChildPages", SqlDbType.Bit).Value = ShareChildPagesCheckBox.Checked;

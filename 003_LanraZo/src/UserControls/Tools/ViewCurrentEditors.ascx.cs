@@ -113,6 +113,10 @@ namespace LanraZo.Modules.Tools {
 		}
 
 		private void ToggleEditingButton_Click(object sender, System.EventArgs e) {
+			//security check
+			if (!LanraZoUser.IsInGroup(LanraZoSiteConfig.GetGroupID("Content", "LanraZoAdmin")))
+				return;
+
 			if (_isEditingEnabled) {
 				//replace content toolbar with disabled content toolbar
 				ReplaceControls("/ContentToolBar.ascx", "/EditorDisabledContentToolBar.ascx");

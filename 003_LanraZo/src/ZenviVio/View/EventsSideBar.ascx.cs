@@ -174,7 +174,7 @@ namespace LanraZo.Modules.Content {
 
 		public override string CacheKey {
 			get {
-				int itemIDToUse = (_itemToGetCalendarFor.Type == ItemType.SectionCalendarPage ? this.LanraZoItem.SectionID : this.LanraZoItem.ItemID);
+				int itemIDToUse = (_itemToGetCalendarFor.Type == ItemType.SectionCalendarPage ? _itemToGetCalendarFor.SectionID : _itemToGetCalendarFor.ItemID);
 				return "Site" + this.LanraZoItem.SiteID + "Item" + itemIDToUse + "EventsSideBar" + LanraZoPage.DisplayDate.Month + LanraZoPage.DisplayDate.Year;
 			}
 		}

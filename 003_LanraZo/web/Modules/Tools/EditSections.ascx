@@ -6,7 +6,7 @@
 <table><tr><th>ID</th><th>Name</th><th>Parent</th><th>Show in search</th><th></th></tr>
 <asp:Repeater id="SectionRepeater" runat="server" EnableViewState="false"><ItemTemplate><tr><td><%# Eval("SectionID") %><input type="hidden" name="SectionID<%# Container.ItemIndex %>" value="<%# Eval("SectionID") %>" /><input type="hidden" name="ParentID<%# Container.ItemIndex %>" value="<%# Eval("ParentID") %>" /></td>
 <td><input type="text" name="Name<%# Container.ItemIndex %>" value="<%# Eval("Name") %>" /><input type="hidden" name="OriginalName<%# Container.ItemIndex %>" value="<%# Eval("OriginalName") %>" /></td><td><%# Eval("ParentID") %></td>
-<td><input type="checkbox" name="ShowInSearch<%# Container.ItemIndex %>" value="1" <%# (bool)Eval("ShowInSearch") ? "checked=\"checked\"" : "" %> /></td>
+<td><input type="checkbox" name="ShowInSearch<%# Container.ItemIndex %>" value="1" <%# (bool)Eval("ShowInSearch") ? "checked=\"checked\"" : "" %> /><input type="hidden" name="OriginalShowInSearch<%# Container.ItemIndex %>" value="<%# (bool)Eval("OriginalShowInSearch") ? "1" : "" %>" /></td>
 <td><input type="submit" name="Save<%# Container.ItemIndex %>" value="Save" /> <input type="submit" name="Delete<%# Container.ItemIndex %>" value="Delete" /></td></tr></ItemTemplate></asp:Repeater></table>
 <h2>Add a section</h2>
 <p><label>Section page ID <asp:TextBox id="SectionIDTextBox" runat="server" /></label> <label>Parent section <asp:TextBox id="ParentIDTextBox" runat="server" /></label>

@@ -190,7 +190,7 @@ public class PrintSystemRequest : Page
                 objAP.SetFormFieldData("ccs", "Jordan Ellery", FloatData);
                 objAP.SetFormFieldData("user #", Convert.ToString(rd["SystemRequestID"]), FloatData);
                 objAP.SetFormFieldData("requestor", (string)rd["RequesterName"], FloatData);
-                objAP.SetFormFieldData("office/division", (string)rd["RequesterDivision"], FloatData);
+                objAP.SetFormFieldData("office/division", Convert.ToString(rd["RequesterDivision"]), FloatData);
                 objAP.SetFormFieldData("requestor phone", Convert.IsDBNull(rd["RequesterPhone"]) ? string.Empty : ConvertPhoneNumber((string)rd["RequesterPhone"]), FloatData);
                 objAP.SetFormFieldData("request title", (string)rd["RequestTitle"], FloatData);
                 objAP.SetFormFieldData("request description", (string)rd["RequestDescription"], FloatData);
@@ -328,14 +328,14 @@ public class SearchRequests : LanraZoBaseUserControl
 
     }
 
-    public string isRequesterSearch(string element)
+    public string isRequesterSearch(string element, object dataItem)
     {
         if (SearchByDropDownList.SelectedValue == "Requester")
         {
             if (element.Equals("header"))
                 return "<th >Status</th>";
             else 
-                return "<td><%# DataBinder.Eval(Container.DataItem, \"Status\")%> </td>";
+                return "<td>" + DataBinder.Eval(dataItem, "Status") + " </td>";
         }
         else
             return string.Empty;

@@ -290,10 +290,11 @@ namespace LanraZo.Code.Controls {
         /// </summary>
         private void BindRepeater() {
             IDataReader dr = null;
+            bool wasConnectionClosed = Command.Connection.State == ConnectionState.Closed;
             try {
                 Command.CommandText = SqlQuery;
                 Command.CommandType = UseStoredProcedure ? CommandType.StoredProcedure : CommandType.Text;
-                if (Command.Connection.State == ConnectionState.Closed)
+                if (wasConnectionClosed)
                     Command.Connection.Open();
 
                 dr = Command.ExecuteReader();
@@ -302,6 +303,8 @@ namespace LanraZo.Code.Controls {
             } finally {
                 if (dr != null)
                     dr.Close();
+                if (wasConnectionClosed)
+                    Command.Connection.Close();
             }
         }
 

@@ -66,8 +66,8 @@ namespace LanraZo.Modules.Content
 
         private void MenuRepeater_ItemCreated(object sender, RepeaterItemEventArgs e)
         {
-            // Execute the following logic for Items and Alternating Items.
-            if ((e.Item.ItemType != ListItemType.Item) && (e.Item.ItemType != ListItemType.AlternatingItem))
+            // Execute the following logic for Items and Alternating Items that are bound (not rebuilt from view state).
+            if ((e.Item.ItemType != ListItemType.Item) && (e.Item.ItemType != ListItemType.AlternatingItem) || e.Item.DataItem == null)
             {
                 return;
             }

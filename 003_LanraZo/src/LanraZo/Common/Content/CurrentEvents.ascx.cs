@@ -196,11 +196,11 @@ namespace LanraZo.Modules.Content
                     }
                 case "Location":
                     {
-                        return (eventItem.Location != string.Empty ? eventItem.Location + "<br />" : string.Empty);
+                        return (eventItem.Location != string.Empty ? Server.HtmlEncode(eventItem.Location) + "<br />" : string.Empty);
                     }
                 case "Summary":
                     {
-                        return (eventItem.Summary != string.Empty ? eventItem.Summary + "<br />" : string.Empty);
+                        return (eventItem.Summary != string.Empty ? Server.HtmlEncode(eventItem.Summary) + "<br />" : string.Empty);
                     }
                 case "ContactInformation":
                     {
@@ -210,9 +210,9 @@ namespace LanraZo.Modules.Content
                         }
 
                         return
-                            (eventItem.ContactName != string.Empty ? eventItem.ContactName + " " : string.Empty) +
+                            (eventItem.ContactName != string.Empty ? Server.HtmlEncode(eventItem.ContactName) + " " : string.Empty) +
                             (eventItem.ContactPhoneNumber != string.Empty ? eventItem.ContactPhone + " " : string.Empty) +
-                            (eventItem.ContactEmail != string.Empty ? "<a class=\"mailto\" href=\"mailto:" + eventItem.ContactEmail + "\">" + eventItem.ContactEmail + "</a>" : string.Empty) +
+                            (eventItem.ContactEmail != string.Empty ? "<a class=\"mailto\" href=\"mailto:" + Server.HtmlEncode(eventItem.ContactEmail) + "\">" + Server.HtmlEncode(eventItem.ContactEmail) + "</a>" : string.Empty) +
                             "<br />";
                     }
                 case "Division":

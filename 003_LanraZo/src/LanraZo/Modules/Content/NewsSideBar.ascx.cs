@@ -308,7 +308,7 @@ namespace LanraZo.Modules.Content {
         public override string CacheKey {
             get {
                 int itemID = (_itemToGetNewsFor.Type == ItemType.SectionNewsPage 
-                    || _itemToGetNewsFor.Type == ItemType.SectionPage) ? this.LanraZoItem.SectionID : this.LanraZoItem.ItemID;
+                    || _itemToGetNewsFor.Type == ItemType.SectionPage) ? _itemToGetNewsFor.SectionID : _itemToGetNewsFor.ItemID;
                 
                 return "Site" + this.LanraZoItem.SiteID + "Item" + itemID + "NewsSideBar";
             }

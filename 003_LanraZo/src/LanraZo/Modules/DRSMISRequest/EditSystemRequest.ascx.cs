@@ -75,6 +75,10 @@ namespace LanraZo.Modules.DRSMISRequest
 			if (!IsPostBack && Utility.IsInt(Request.QueryString["RequestID"]))
 				RequestIDHiddenValue.Value = Request.QueryString["RequestID"];
 
+			// Only the system-request administrators and the request's own requester and contact may see it
+			if (RequestIDHiddenValue.Value != string.Empty && !_isAdmin && !IsRequestOfUser(false))
+				RedirectToHomePage();
+
 			if (RequestIDHiddenValue.Value != string.Empty && !IsPostBack)
 				// If we received a valid request ID on the query string, and we're initially
 				//	loading the page, then get this request from the database
@@ -178,6 +182,29 @@ namespace LanraZo.Modules.DRSMISRequest
 			}
 		}
 
+		// Whether the user is the stored request's requester or contact (and, if asked, it is not submitted)
+		private bool IsRequestOfUser(bool mustBeUnsubmitted)
+		{
+			SqlCommand command = DatabaseConnection.CreateCommand();
+			command.CommandType = CommandType.StoredProcedure;
+			command.CommandText = _database + ".dbo.GetSystemRequest";
+			command.Parameters.Add("@SystemRequestID", SqlDbType.Int).Value = Convert.ToInt32(RequestIDHiddenValue.Value);
+
+			if (DatabaseConnection.State == ConnectionState.Closed)
+				DatabaseConnection.Open();
+
+			SqlDataReader dr = command.ExecuteReader();
+			try
+			{
+				return dr.Read() && (Convert.ToString(dr["RequesterID"]) == LanraZoUser.UserID.ToString() || Convert.ToString(dr["ContactID"]) == LanraZoUser.UserID.ToString())
+					&& (!mustBeUnsubmitted || Convert.IsDBNull(dr["SubmitDate"]));
+			}
+			finally
+			{
+				dr.Close();
+			}
+		}
+
 		protected string Header
 		{
 			set { _header = value; }
@@ -261,6 +288,9 @@ namespace LanraZo.Modules.DRSMISRequest
 
 		private void DeleteButton_Click(object sender, System.EventArgs e)
 		{
+			if (!_isAdmin && !IsRequestOfUser(true))
+				return;
+
 			SqlCommand command = DatabaseConnection.CreateCommand();
 
 			command.CommandType = CommandType.StoredProcedure;

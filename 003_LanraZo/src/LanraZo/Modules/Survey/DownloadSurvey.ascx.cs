@@ -10,7 +10,7 @@ namespace LanraZo.Modules.Survey
         protected override void OnLoad(EventArgs e)
         {
             base.OnLoad(e);
-            if (Utility.IsInt(Request.QueryString["surveyid"]))
+            if (Utility.IsInt(Request.QueryString["surveyid"]) && IsUserAdminOfSurvey(Utility.GetInt(Request.QueryString["surveyid"])))
             {
                 Response.ContentType = "application/vnd.ms-excel";
                 Response.Charset = "";
@@ -22,7 +22,7 @@ namespace LanraZo.Modules.Survey
                 Response.End();
             }
             else 
-                // invalid survey ID, just stop processing
+                // invalid survey ID, or not an administrator of the survey, just stop processing
                 Response.End();
         }
     }

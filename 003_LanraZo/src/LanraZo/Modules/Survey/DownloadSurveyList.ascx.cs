@@ -23,8 +23,8 @@ namespace LanraZo.Modules.Survey
             if (LanraZoUser.IsLoggedIn)
             {
                 // only authenticated users can view the list of surveys
-                if (Utility.IsInt(Request.QueryString["SurveyID"]))
-                    // view the responses to this survey
+                if (Utility.IsInt(Request.QueryString["SurveyID"]) && IsUserAdminOfSurvey(Utility.GetInt(Request.QueryString["SurveyID"])))
+                    // view the responses to this survey, which the user administers
                     ShowSurveySummary();
                 else
                 {

@@ -45,6 +45,34 @@ namespace LanraZo.Modules.Survey
                 LanraZoUser.IsInGroup(LanraZoSiteConfig.GetGroupID("Content", "LanraZoAdmin")) == isAdmin);
         }
         /// <summary>
+        /// Checks whether the current user is a site administrator or in the admin group that the database gives
+        /// this survey.
+        /// </summary>
+        public bool IsUserAdminOfSurvey(int surveyID)
+        {
+            if (LanraZoUser.IsInGroup(LanraZoSiteConfig.GetGroupID("Content", "LanraZoAdmin")))
+                return true;
+
+            SqlConnection connection = new SqlConnection(ConfigurationSettings.AppSettings["LanraZoSurveyConnectionString"]);
+            try
+            {
+                SqlCommand cmd = connection.CreateCommand();
+                cmd.CommandType = CommandType.StoredProcedure;
+                cmd.CommandText = "dbo.GetSurveysForAdmin";
+                cmd.Parameters.Add("@UserID", SqlDbType.Int).Value = LanraZoUser.UserID;
+                connection.Open();
+                SqlDataReader dr = cmd.ExecuteReader();
+                while (dr.Read())
+                    if (Convert.ToInt32(dr["SurveyID"]) == surveyID)
+                        return true;
+                return false;
+            }
+            finally
+            {
+                connection.Close();
+            }
+        }
+        /// <summary>
         /// Adds an answer to the answer collection of the survey your about to submit.
         /// </summary>
         /// <param name="question"></param>
@@ -279,7 +307,7 @@ namespace LanraZo.Modules.Survey
                     if (i == 0)
                         htmlTable.Append("</tr>");
                 }
-                conn.Close();
+                dr.Close();
 
                 surveyName = surveyParam.Value.ToString();
 

@@ -226,9 +226,9 @@ namespace LanraZo.Modules.TORVILIOEquipment
 				DatabaseConnection.Open();
             command.ExecuteNonQuery();
 
-			Manufacturer										= (string) manufacturerParameter.Value;
-			Model												= (string) modelParameter.Value;
-			TagNumber											= (string) tagNumberParameter.Value;
+			Manufacturer										= Convert.ToString( manufacturerParameter.Value );
+			Model												= Convert.ToString( modelParameter.Value );
+			TagNumber											= Convert.ToString( tagNumberParameter.Value );
 			FromLocationCodeTextBox.Text						= Convert.IsDBNull( fromLocationCodeParameter.Value ) ? string.Empty : Convert.ToString( fromLocationCodeParameter.Value );
 			FromLocationTextBox.Text							= Convert.IsDBNull( fromLocationParameter.Value ) ? string.Empty : Convert.ToString( fromLocationParameter.Value );
 			FromLocationAddressTextBox.Text						= Convert.IsDBNull( fromLocationAddressParameter.Value ) ? string.Empty : Convert.ToString( fromLocationAddressParameter.Value );

@@ -45,7 +45,7 @@ namespace LanraZo.Modules.TORVILIOEquipment
 					command.CommandText = _database + ".dbo.AllTransactionsInLocationCodeInMonth";
 					command.Parameters.Clear();
 					command.Parameters.Add("@LocationCode", SqlDbType.NVarChar, 50).Value = LocationCodeHiddenValue.Value;
-					command.Parameters.Add("@Date", SqlDbType.DateTime).Value = Convert.ToDateTime(MonthDropDownList.SelectedItem.Value + "/1/" + YearTextBox.Text.Trim());
+					command.Parameters.Add("@Date", SqlDbType.DateTime).Value = Convert.ToDateTime(MonthDropDownList.SelectedItem.Value + "/1/" + YearTextBox.Text.Trim(), System.Globalization.CultureInfo.InvariantCulture);
 
 					if (DatabaseConnection.State == ConnectionState.Closed)
 						DatabaseConnection.Open();

@@ -116,9 +116,6 @@ namespace LanraZo.Modules.TORVILIOEquipment
 			foreach(string key in Request.Form.AllKeys)
 				if(key.StartsWith("OldCategory"))
 					_categories.Add(Request.Form[key]);
-			
-			if(NewCategoryTextBox.Text != string.Empty && !_categories.Contains(NewCategoryTextBox.Text))
-				_categories.Add(NewCategoryTextBox.Text);
 		}
 
 		private bool SaveCategory(string oldCategoryName, string newCategoryName)

@@ -155,6 +155,9 @@ namespace LanraZo.Modules.StaffDirectory {
 		}
 
 		private void AddDivisionButton_Click(object sender, EventArgs e) {
+			if (!AuthorizedToEditPlaceHolder.Visible)
+				return;
+
 			SqlCommand command = DatabaseConnection.CreateCommand();
 			command.CommandType = CommandType.StoredProcedure;
 			command.CommandText = "dbo.InsertDivision";

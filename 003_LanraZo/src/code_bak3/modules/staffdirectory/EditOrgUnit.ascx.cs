@@ -168,6 +168,7 @@ namespace LanraZo.Modules.StaffDirectory
       if (System.Convert.IsDBNull(orgUnitName.Value) == false)
       {
         OrgUnitNameTextBox.Text = (string)orgUnitName.Value;
+        DivisionIDDropDownList.ClearSelection();
         DivisionIDDropDownList.Items.FindByValue(divisionID.Value.ToString()).Selected = true;
 
         if (System.Convert.IsDBNull(parentID.Value) == false)
@@ -186,6 +187,10 @@ namespace LanraZo.Modules.StaffDirectory
 
     void SubmitButton_Click(object sender, EventArgs e)
     {
+      // Nothing is saved for a user without the authority, or from another division
+      if (CanEditOrgUnitsPlaceHolder.Visible == false)
+        return;
+
       Page.Validate();
 
       if (Page.IsValid == false)
@@ -232,6 +237,9 @@ namespace LanraZo.Modules.StaffDirectory
 
     void DeleteButton_Click(object sender, EventArgs e)
     {
+      if (CanEditOrgUnitsPlaceHolder.Visible == false)
+        return;
+
       SqlCommand cmd = DatabaseConnection.CreateCommand();
       cmd.CommandType = System.Data.CommandType.StoredProcedure;
       cmd.CommandText = "dbo.DeleteOrgUnit";

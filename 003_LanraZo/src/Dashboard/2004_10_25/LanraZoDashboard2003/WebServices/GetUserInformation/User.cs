@@ -47,11 +47,11 @@ namespace LanraZo.WebServices.GetUserInformation
 			StringBuilder returnString = new StringBuilder();
 			returnString.Append("<user>");
 			returnString.Append("<userid>" + UserID + "</userid>");
-			returnString.Append("<firstname>" + FirstName + "</firstname>");
-			returnString.Append("<lastname>" + LastName + "</lastname>");
-			returnString.Append("<username>" + UserName + "</username>");
+			returnString.Append("<firstname>" + System.Security.SecurityElement.Escape(FirstName) + "</firstname>");
+			returnString.Append("<lastname>" + System.Security.SecurityElement.Escape(LastName) + "</lastname>");
+			returnString.Append("<username>" + System.Security.SecurityElement.Escape(UserName) + "</username>");
 			returnString.Append("<divisionid>" + DivisionID + "</divisionid>");
-			returnString.Append("<divisionname>" + DivisionName + "</divisionname>");
+			returnString.Append("<divisionname>" + System.Security.SecurityElement.Escape(DivisionName) + "</divisionname>");
 
 			returnString.Append("<locations>");
 			foreach (Location location in Locations)
@@ -114,9 +114,9 @@ namespace LanraZo.WebServices.GetUserInformation
 			StringBuilder returnString = new StringBuilder();
 			returnString.Append("<location>");
 			returnString.Append("<locationid>" + LocationID + "</locationid>");
-			returnString.Append("<name>" + Name + "</name>");
-			returnString.Append("<streetaddress>" + StreetAddress + "</streetaddress>");
-			returnString.Append("<city>" + City + "</city>");
+			returnString.Append("<name>" + System.Security.SecurityElement.Escape(Name) + "</name>");
+			returnString.Append("<streetaddress>" + System.Security.SecurityElement.Escape(StreetAddress) + "</streetaddress>");
+			returnString.Append("<city>" + System.Security.SecurityElement.Escape(City) + "</city>");
 			returnString.Append("<zipcode>" + ZipCode + "</zipcode>");
 			returnString.Append("<phone>" + Phone + "</phone>");
 			returnString.Append("<fax>" + Fax + "</fax>");
@@ -148,7 +148,7 @@ namespace LanraZo.WebServices.GetUserInformation
 			StringBuilder returnString = new StringBuilder();
 			returnString.Append("<locationcode>");
 			returnString.Append("<code>" + Code + "</code>");
-			returnString.Append("<description>" + Description + "</description>");
+			returnString.Append("<description>" + System.Security.SecurityElement.Escape(Description) + "</description>");
 			returnString.Append("<propertycontrolcoordinatorid>" + PropertyControlCoordinatorID + "</propertycontrolcoordinatorid>");
 			returnString.Append("</locationcode>");
 
@@ -170,7 +170,7 @@ namespace LanraZo.WebServices.GetUserInformation
 			StringBuilder returnString = new StringBuilder();
 			returnString.Append("<organizationalunit>");
 			returnString.Append("<orgunitid>" + OrgUnitID + "</orgunitid>");
-			returnString.Append("<name>" + Name + "</name>");
+			returnString.Append("<name>" + System.Security.SecurityElement.Escape(Name) + "</name>");
 			returnString.Append("</organizationalunit>");
 
 			return returnString.ToString();
@@ -191,7 +191,7 @@ namespace LanraZo.WebServices.GetUserInformation
 			StringBuilder returnString = new StringBuilder();
 			returnString.Append("<jobtitle>");
 			returnString.Append("<jobtitleid>" + JobTitleID + "</jobtitleid>");
-			returnString.Append("<name>" + Name + "</name>");
+			returnString.Append("<name>" + System.Security.SecurityElement.Escape(Name) + "</name>");
 			returnString.Append("</jobtitle>");
 
 			return returnString.ToString();

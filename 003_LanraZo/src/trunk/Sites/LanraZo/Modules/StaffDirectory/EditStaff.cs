@@ -135,8 +135,8 @@ namespace LanraZo.Modules.StaffDirectory
 					GetUserInformation();
 					gettingLocationItems = false;
 				}
-				else
-					this._divisionID = Convert.ToInt32(Request.Form[DivisionID.UniqueID]);
+				else // the edited user's own division, as on the first request
+					this._divisionID = new LanraZo.WebServices.GetUserInformation.GetUserInformation().GetInformation(Convert.ToInt32(Request.QueryString["UserID"])).DivisionID;
 			}
 			else
 				this._divisionID = StaffDirectoryUtilities.GetStaffDirectoryDivisionID(base.LanraZoUser);
@@ -229,7 +229,7 @@ namespace LanraZo.Modules.StaffDirectory
 			if(authorityThreshold < 3)
 				this.EmployeeTypeDropDownList.ReadOnly = true;
 
-			this.DeleteButton.Visible = Utility.IsInt(Request.QueryString["UserID"]) && authorityThreshold > 2 && !(authorityThreshold < Convert.ToInt32((this.AuthorityIDDropDownList).SelectedItem.Value));
+			this.DeleteButton.Visible = Utility.IsInt(Request.QueryString["UserID"]) && authorityThreshold > 2 && !(authorityThreshold < Utility.GetInt((this.AuthorityIDDropDownList).SelectedItem.Value));
 
 			this._canEditJobTitles = authorityThreshold > 1;
 			this.EditJobTitlesPlaceHolder.Visible = authorityThreshold > 1;
@@ -237,7 +237,7 @@ namespace LanraZo.Modules.StaffDirectory
 			this._canEditOrgUnits = authorityThreshold > 1;
 			this.EditOrgUnitsPlaceHolder.Visible = authorityThreshold > 1;
 
-			if(authorityThreshold < Convert.ToInt32((this.AuthorityIDDropDownList).SelectedItem.Value) || (Utility.IsInt(Request.QueryString["UserID"]) && this.LanraZoUser.UserID == Convert.ToInt32(Request.QueryString["UserID"])))
+			if(authorityThreshold < Utility.GetInt((this.AuthorityIDDropDownList).SelectedItem.Value) || (Utility.IsInt(Request.QueryString["UserID"]) && this.LanraZoUser.UserID == Convert.ToInt32(Request.QueryString["UserID"])))
 				this.AuthorityIDDropDownList.ReadOnly = true;
 			else
 			{
@@ -459,6 +459,10 @@ namespace LanraZo.Modules.StaffDirectory
 		/// </summary>
 		private void SubmitButton_Click(object sender, EventArgs e)
 		{
+			// Nothing is saved for a user whom the authorization check turned away.
+			if (!this.CanEditUserPlaceHolder.Visible)
+				return;
+
 			// Make sure everything on the form is valid before saving to the database.
 			this.Page.Validate();
 			if (!this.Page.IsValid)
@@ -543,6 +547,9 @@ namespace LanraZo.Modules.StaffDirectory
 		/// </summary>
 		private void DeleteButton_Click(object sender, EventArgs e)
 		{
+			if (!this.CanEditUserPlaceHolder.Visible || !this.DeleteButton.Visible)
+				return;
+
 			SqlCommand cmd = DatabaseConnection.CreateCommand();
 			cmd.CommandType = CommandType.StoredProcedure;
 			cmd.CommandText = "dbo.DeleteStaff";

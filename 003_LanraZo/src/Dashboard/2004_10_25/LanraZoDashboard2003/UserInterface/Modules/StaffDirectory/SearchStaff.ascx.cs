@@ -235,7 +235,7 @@ namespace LanraZo.Modules.StaffDirectory
 			if (Convert.IsDBNull(dataRecord["Phone"]))
 				return (Convert.IsDBNull(dataRecord["LocationPhone"]) ? string.Empty : (string)dataRecord["LocationPhone"]);
 
-			return Utility.GetPhone((string)dataRecord["Phone"], (string)dataRecord["Extension"], (string)dataRecord["PhoneType"]);
+			return Utility.GetPhone((string)dataRecord["Phone"], Convert.ToString(dataRecord["Extension"]), Convert.ToString(dataRecord["PhoneType"]));
 		}
 
 		#endregion

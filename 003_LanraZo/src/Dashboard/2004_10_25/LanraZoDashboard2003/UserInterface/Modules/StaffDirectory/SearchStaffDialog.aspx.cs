@@ -91,7 +91,7 @@ namespace LanraZo.Modules.StaffDirectory
 			if (Convert.IsDBNull(dataRecord["Phone"]))
 				return string.Empty;
 
-			return Utility.GetPhone((string)dataRecord["Phone"], (string)dataRecord["extension"], (string)dataRecord["PhoneType"]);
+			return Utility.GetPhone((string)dataRecord["Phone"], Convert.ToString(dataRecord["extension"]), Convert.ToString(dataRecord["PhoneType"]));
 		}
 	}
 }
