@@ -4,7 +4,7 @@ namespace AlnoNo
     using System.Runtime.CompilerServices;
     using System.Runtime.InteropServices;
 
-    [ComImport, TypeLibType((short) 34), ComSourceInterfaces("AlnoNo._DPETOCXEvents\0\0"), ClassInterface((short) 0), Guid("BF18F2A7-8B30-11D3-A95C-00008639BD6E")]
+    [ComImport, TypeLibType(TypeLibTypeFlags.FCanCreate | TypeLibTypeFlags.FControl), ComSourceInterfaces("AlnoNo._DPETOCXEvents\0\0"), ClassInterface(ClassInterfaceType.None), Guid("BF18F2A7-8B30-11D3-A95C-00008639BD6E")]
     public class APToolkit : _DPETOCX, PETOCX, _DPETOCXEvents_Event
     {
         [DispId(50), MethodImpl(MethodImplOptions.PreserveSig | MethodImplOptions.InternalCall)]
