@@ -49,7 +49,7 @@ namespace LanraZo
 		/// 0 if the conversion failed.</returns>
 		public static int GetBit(object value)
 		{
-			return (int)GetBit(value, 0);
+			return GetBit(value, 0);
 		}
 
 		/// <summary>
@@ -136,7 +136,7 @@ namespace LanraZo
 		/// false if the conversion failed.</returns>
 		public static bool GetBoolean(object value)
 		{
-			return (bool)GetBoolean(value, false);
+			return GetBoolean(value, false);
 		}
 
 		/// <summary>
@@ -223,7 +223,7 @@ namespace LanraZo
 		/// if the conversion failed.</returns>
 		public static DateTime GetDateTime(object value)
 		{
-			return (DateTime)GetDateTime(value, MinDate);
+			return GetDateTime(value, MinDate);
 		}
 
 		/// <summary>
@@ -335,7 +335,7 @@ namespace LanraZo
 		/// of the object or 0 if the conversion failed.</returns>
 		public static decimal GetDecimal(object value)
 		{
-			return (decimal)GetDecimal(value, new decimal(0));
+			return GetDecimal(value, new decimal(0));
 		}
 
 		/// <summary>
@@ -581,7 +581,7 @@ namespace LanraZo
 		/// if the conversion failed.</returns>
 		public static int GetInt(object value)
 		{
-			return (int)GetInt(value, 0);
+			return GetInt(value, 0);
 		}
 
 		/// <summary>
@@ -658,7 +658,7 @@ namespace LanraZo
 		/// if the conversion failed.</returns>
 		public static long GetLong(object value)
 		{
-			return (long)GetLong(value, 0);
+			return GetLong(value, 0);
 		}
 
 		/// <summary>
@@ -735,7 +735,7 @@ namespace LanraZo
 		/// if the conversion failed.</returns>
 		public static int GetID(object value)
 		{
-			return (int)GetID(value, 0);
+			return GetID(value, 0);
 		}
 
 		/// <summary>
@@ -814,7 +814,7 @@ namespace LanraZo
 		/// the conversion failed.</returns>
 		public static string GetString(object value)
 		{
-			return (string)GetString(value, "", 0);
+			return GetString(value, "", 0);
 		}
 
 		/// <summary>
@@ -831,7 +831,7 @@ namespace LanraZo
 		/// cannot be cast to type '<see cref="System.String"/>'.</exception>
 		public static string GetString(object value, string defaultValue)
 		{
-			return (string)GetString(value, defaultValue, 0);
+			return GetString(value, defaultValue, 0);
 		}
 
 		/// <summary>
@@ -851,7 +851,7 @@ namespace LanraZo
 		/// cannot be cast to type '<see cref="Int32"/>'.</exception>
 		public static string GetString(object value, int maxLength)
 		{
-			return (string)GetString(value, "", maxLength);
+			return GetString(value, "", maxLength);
 		}
 
 		/// <summary>
@@ -950,7 +950,7 @@ namespace LanraZo
 		/// <see cref="DBNull"/> or empty string; an empty string if the conversion failed.</returns>
 		public static string GetText(object value)
 		{
-			return (string)GetText(value, "", 0, TextOptions.Default);
+			return GetText(value, "", 0, TextOptions.Default);
 		}
 
 		/// <summary>
@@ -965,7 +965,7 @@ namespace LanraZo
 		/// a <see cref="DBNull"/> or empty string; the default string if the conversion failed.</returns>
 		public static string GetText(object value, string defaultValue)
 		{
-			return (string)GetText(value, defaultValue, 0, TextOptions.Default);
+			return GetText(value, defaultValue, 0, TextOptions.Default);
 		}
 
 		/// <summary>
@@ -984,7 +984,7 @@ namespace LanraZo
 		/// '<see cref="Int32"/>'.</exception>
 		public static string GetText(object value, int maxLength)
 		{
-			return (string)GetText(value, "", maxLength, TextOptions.Default);
+			return GetText(value, "", maxLength, TextOptions.Default);
 		}
 
 		/// <summary>
@@ -1000,7 +1000,7 @@ namespace LanraZo
 		/// <see cref="DBNull"/> or empty string; the empty string if the conversion failed.</returns>
 		public static string GetText(object value, TextOptions options)
 		{
-			return (string)GetText(value, "", 0, options);
+			return GetText(value, "", 0, options);
 		}
 
 		/// <summary>
@@ -1018,7 +1018,7 @@ namespace LanraZo
 		/// <exception cref="InvalidCastException"><paramref name="maxLength"/> cannot be cast to type '<see cref="Int32"/>'.</exception>
 		public static string GetText(object value, string defaultValue, int maxLength)
 		{
-			return (string)GetText(value, defaultValue, maxLength, TextOptions.Default);
+			return GetText(value, defaultValue, maxLength, TextOptions.Default);
 		}
 
 		/// <summary>
@@ -1034,7 +1034,7 @@ namespace LanraZo
 		/// a <see cref="DBNull"/> or and empty string; the default string if the conversion failed.</returns>
 		public static string GetText(object value, string defaultValue, TextOptions options)
 		{
-			return (string)GetText(value, defaultValue, 0, options);
+			return GetText(value, defaultValue, 0, options);
 		}
 
 		/// <summary>
@@ -1055,7 +1055,7 @@ namespace LanraZo
 		/// '<see cref="Int32"/>'.</exception>
 		public static string GetText(object value, int maxLength, TextOptions options)
 		{
-			return (string)GetText(value, "", maxLength, options);
+			return GetText(value, "", maxLength, options);
 		}
 
 		/// <summary>
@@ -1183,7 +1183,7 @@ namespace LanraZo
 		/// or an empty string if the conversion failed.</returns>
 		public static string GetDate(object value)
 		{
-			return (string)GetDate(value, "");
+			return GetDate(value, "");
 		}
 
 		/// <summary>
@@ -1242,7 +1242,7 @@ namespace LanraZo
 		/// or an empty string if the conversion failed.</returns>
 		public static string GetLongDate(object value)
 		{
-			return (string)GetLongDate(value, "");
+			return GetLongDate(value, "");
 		}
 
 		/// <summary>
@@ -1301,7 +1301,7 @@ namespace LanraZo
 		/// or an empty string if the conversion failed.</returns>
 		public static string GetTime(object value)
 		{
-			return (string)GetTime(value, "");
+			return GetTime(value, "");
 		}
 
 		/// <summary>
@@ -1362,7 +1362,7 @@ namespace LanraZo
 		/// <returns>A date range string, or an empty string if the conversion failed.</returns>
 		public static string GetDateRange(object startDateTimeValue, object endDateTimeValue)
 		{
-			return (string)GetDateRange(startDateTimeValue, endDateTimeValue, "");
+			return GetDateRange(startDateTimeValue, endDateTimeValue, "");
 		}
 
 		/// <summary>
@@ -1423,7 +1423,7 @@ namespace LanraZo
 		/// <returns>A date time range string, or an empty string (<seealso cref="String.Empty"/>) if either of the given parameters could not be converted into long dates and times.</returns>
 		public static string GetDateTimeRange(object startDateTimeValue, object endDateTimeValue)
 		{
-			return (string)GetDateTimeRange(startDateTimeValue, endDateTimeValue, "");
+			return GetDateTimeRange(startDateTimeValue, endDateTimeValue, "");
 		}
 
 		/// <summary>
@@ -1589,7 +1589,7 @@ namespace LanraZo
 		/// <returns>A phone number containing only digits, or an empty string if the phone number is invalid.</returns>
 		public static string GetPhoneDigits(object value)
 		{
-			return (string)GetPhoneDigits(value, "");
+			return GetPhoneDigits(value, "");
 		}
 
 		/// <summary>
@@ -1638,7 +1638,7 @@ namespace LanraZo
 		/// <returns>A default SSN (xxx-xx-xxxx) if the SSN contained number is 9 digits in length, or an empty string if the SSN is invalid.</returns>
 		public static string GetSsn(object value)
 		{
-			return (string)GetSsn(value, "");
+			return GetSsn(value, "");
 		}
 
 		/// <summary>
@@ -1695,7 +1695,7 @@ namespace LanraZo
 		/// <returns>An SSN containing only digits, or an empty string if the SSN is invalid.</returns>
 		public static string GetSsnDigits(object value)
 		{
-			return (string)GetSsnDigits(value, "");
+			return GetSsnDigits(value, "");
 		}
 
 		/// <summary>
@@ -1743,7 +1743,7 @@ namespace LanraZo
 		/// <returns>A default ZIP Code if the value contained number is at least 5 digits in length, or an empty string if the value is invalid.</returns>
 		public static string GetZip(object value)
 		{
-			return (string)GetZip(value, "");
+			return GetZip(value, "");
 		}
 
 		/// <summary>
@@ -1804,7 +1804,7 @@ namespace LanraZo
 		/// <returns>A ZIP Code containing only digits, or an empty string if the value is not understood.</returns>
 		public static string GetZipDigits(object value)
 		{
-			return (string)GetZipDigits(value, "");
+			return GetZipDigits(value, "");
 		}
 
 		/// <summary>

@@ -61,7 +61,7 @@ namespace LanraZo.Modules.Content {
                 // Creating event menu
                 LanraZoItem item = e.Item.DataItem as LanraZoItem;
                 if(null != item) {
-                    if((int)this.LanraZoPage.LanraZoItem.Type == 0 
+                    if(this.LanraZoPage.LanraZoItem.Type == ItemType.News 
                     || this.LanraZoPage.LanraZoItem.Type == ItemType.Event) {
                         // ok
                         return;
@@ -269,7 +269,7 @@ namespace LanraZo.Modules.Content {
                 if(null != item) {
                     return 
                         // If event (-1) show "Event" if news(0) show news.
-                        ((int) item.TypeID == -1 ? "Event" : (int) item.TypeID == 0 ? "News" : item.Title) +
+                        (item.TypeID == -1 ? "Event" : item.TypeID == 0 ? "News" : item.Title) +
                         this.LanraZoPage.GetSmallInactiveImg(item.Inactive) + 
                         this.LanraZoPage.GetSmallRestrictedImg(item.Restricted);
                 }

@@ -142,7 +142,7 @@ namespace LanraZo.Modules.Content {
                 _itemToGetNewsFor = this.LanraZoItem;
             }
 
-            this.NewsSideBarToUse = ((int) _itemToGetNewsFor.Type == 0) ? 
+            this.NewsSideBarToUse = (_itemToGetNewsFor.Type == ItemType.News) ? 
                 _itemToGetNewsFor.ParentID : _itemToGetNewsFor.ItemID;
             
             if(!ShouldCache || !IsCached) {

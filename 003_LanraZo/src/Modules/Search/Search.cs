@@ -130,7 +130,7 @@ namespace LanraZo.Modules.Search {
 				string sectionClause = SectionDropDownList.SelectedItem.Value == string.Empty ? string.Empty : " AND dbo.ItemSite.SectionID = @SectionID ";
 
 				command.Parameters.Add("@SiteID", SqlDbType.Int).Value = LanraZoPage.SiteID;
-				command.Parameters.Add("@ViewInactiveItems", SqlDbType.Bit).Value = (bool) LanraZoUser.CanViewInactiveItems;
+				command.Parameters.Add("@ViewInactiveItems", SqlDbType.Bit).Value = LanraZoUser.CanViewInactiveItems;
 				command.Parameters.Add("@SectionID", SqlDbType.Int).Value = SectionDropDownList.SelectedItem.Value == string.Empty ? Convert.DBNull : Convert.ToInt32(SectionDropDownList.SelectedItem.Value);
 
 				command.CommandType = CommandType.Text;

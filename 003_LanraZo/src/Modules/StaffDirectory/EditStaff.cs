@@ -187,7 +187,7 @@ namespace LanraZo.Modules.StaffDirectory
 		{
 			// When editing an existing user, the editor must be logged in, must not be below the
 			// user's authority and must be in the same division unless a top level administrator.
-			if (((HtmlInputControl)this.OriginalUserNameHiddenValue).Value != "")
+			if (this.OriginalUserNameHiddenValue.Value != "")
 			{
 				if (!this.LanraZoUser.IsLoggedIn)
 					Response.Redirect(this.LanraZoPage.GetUrl("User", "Login", false) + "&url=" + Server.UrlEncode(Request.Url.ToString()));
@@ -212,11 +212,11 @@ namespace LanraZo.Modules.StaffDirectory
 			}
 
 			// Editing another existing user requires a higher authority.
-			int minimumAuthority = (((HtmlInputControl)this.OriginalUserNameHiddenValue).Value != string.Empty && (!Utility.IsInt(Request.QueryString["UserID"]) || this.LanraZoUser.UserID != Convert.ToInt32(Request.QueryString["UserID"])))
+			int minimumAuthority = (this.OriginalUserNameHiddenValue.Value != string.Empty && (!Utility.IsInt(Request.QueryString["UserID"]) || this.LanraZoUser.UserID != Convert.ToInt32(Request.QueryString["UserID"])))
 				? 3 : 1;
 
 			// Check authorization in the normal manner.
-			int authorityThreshold = ((StaffDirectoryUtilities.GetStaffDirectoryAuthorityID(base.LanraZoUser, base.LanraZoSiteConfig) < 1) && (((HtmlInputControl)this.OriginalUserNameHiddenValue).Value == string.Empty))
+			int authorityThreshold = ((StaffDirectoryUtilities.GetStaffDirectoryAuthorityID(base.LanraZoUser, base.LanraZoSiteConfig) < 1) && (this.OriginalUserNameHiddenValue.Value == string.Empty))
 				? 1 : StaffDirectoryUtilities.GetStaffDirectoryAuthorityID(base.LanraZoUser, base.LanraZoSiteConfig);
 			if (authorityThreshold < minimumAuthority)
 			{

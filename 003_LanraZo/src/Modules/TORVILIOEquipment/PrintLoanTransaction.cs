@@ -48,13 +48,13 @@ namespace LanraZo.Modules.TORVILIOEquipment
 
 				if(myReader.Read())
 				{
-					aptk.SetFormFieldData("AGENCY/DIVISION/SECTION", "TORVILIO" , (Int16)(-997));
+					aptk.SetFormFieldData("AGENCY/DIVISION/SECTION", "TORVILIO" , -997);
 
-					aptk.SetFormFieldData("ADDRESS", Convert.ToString(myReader["AssigneeLocationName"])+" "+Convert.ToString(myReader["AssigneeLocationBuildingFloor"]), (Int16)(-997));
-					aptk.SetFormFieldData("PHONE", string.Empty, (Int16)(-997));
-					aptk.SetFormFieldData("DATE ASSIGNED", ((DateTime)myReader["TransactionDate"]).ToShortDateString(), (Int16)(-997));
-					aptk.SetFormFieldData("SCHEDULED RETURN DATE",Convert.IsDBNull(myReader["DueDate"])?string.Empty:((DateTime) myReader["DueDate"]).ToShortDateString(), (Int16)(-997));
-					aptk.SetFormFieldData("ACTUAL RETURN DATE",string.Empty, (Int16)(-997));
+					aptk.SetFormFieldData("ADDRESS", Convert.ToString(myReader["AssigneeLocationName"])+" "+Convert.ToString(myReader["AssigneeLocationBuildingFloor"]), -997);
+					aptk.SetFormFieldData("PHONE", string.Empty, -997);
+					aptk.SetFormFieldData("DATE ASSIGNED", ((DateTime)myReader["TransactionDate"]).ToShortDateString(), -997);
+					aptk.SetFormFieldData("SCHEDULED RETURN DATE",Convert.IsDBNull(myReader["DueDate"])?string.Empty:((DateTime) myReader["DueDate"]).ToShortDateString(), -997);
+					aptk.SetFormFieldData("ACTUAL RETURN DATE",string.Empty, -997);
 				}
 
 				myReader.NextResult();
@@ -63,13 +63,13 @@ namespace LanraZo.Modules.TORVILIOEquipment
 				while(myReader.Read())
 				{
 					if(i == 1)
-						aptk.SetFormFieldData("ASSIGNEE", (string)myReader["AssigneeName"], (Int16)(-997));
+						aptk.SetFormFieldData("ASSIGNEE", (string)myReader["AssigneeName"], -997);
 
-					aptk.SetFormFieldData("DESCRIPTION"+i, (string)myReader["Manufacturer"], (Int16)(-997));
-					aptk.SetFormFieldData("MODEL"+i, (string)myReader["Model"], (Int16)(-997));
-					aptk.SetFormFieldData("SERIAL"+i, (string)myReader["SerialNumber"], (Int16)(-997));
-					aptk.SetFormFieldData("ALBEDEX#"+i, (string)myReader["TagNumber"], (Int16)(-997));
-					aptk.SetFormFieldData("COND"+i, (string)myReader["ConditionType"], (Int16)(-997));
+					aptk.SetFormFieldData("DESCRIPTION"+i, (string)myReader["Manufacturer"], -997);
+					aptk.SetFormFieldData("MODEL"+i, (string)myReader["Model"], -997);
+					aptk.SetFormFieldData("SERIAL"+i, (string)myReader["SerialNumber"], -997);
+					aptk.SetFormFieldData("ALBEDEX#"+i, (string)myReader["TagNumber"], -997);
+					aptk.SetFormFieldData("COND"+i, (string)myReader["ConditionType"], -997);
 					i++;
 				}
 				myReader.Close();
@@ -84,7 +84,7 @@ namespace LanraZo.Modules.TORVILIOEquipment
 			}
 
 			aptk.FlattenRemainingFormFields= -998;
-			aptk.CopyForm((Int16)0, (Int16)0);
+			aptk.CopyForm(0, 0);
 
 
 

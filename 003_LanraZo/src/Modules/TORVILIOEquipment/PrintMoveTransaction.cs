@@ -221,39 +221,39 @@ namespace LanraZo.Modules.TORVILIOEquipment
 			if(! _openedPDF)
 				_pdf.OpenOutputFile("MEMORY");
 
-			_pdf.SetFormFieldData("origofcname", _originatingLocationName, (Int16)(-997));
-			_pdf.SetFormFieldData("origofcstreet", _originatingStreetAddress, (Int16)(-997));
-			_pdf.SetFormFieldData("origofcbldg", _originatingBuildingFloor, (Int16)(-997));
-			_pdf.SetFormFieldData("origofccity", _originatingCity == string.Empty?string.Empty:_originatingCity +", IL", (Int16)(-997));
-			_pdf.SetFormFieldData("origofccode", _originatingLocationCode, (Int16)(-997));
-			_pdf.SetFormFieldData("origcoord", _originatingPropertyControlCoordinatorName, (Int16)(-997));
-			_pdf.SetFormFieldData("origofcphone",Utility.GetPhone(_originatingPropertyControlCoordinatorPhone), (Int16)(-997));
-			_pdf.SetFormFieldData("origofcpager", Utility.GetPhone(_originatingPropertyControlCoordinatorPager), (Int16)(-997));
-			_pdf.SetFormFieldData("origofccell", Utility.GetPhone(_originatingPropertyControlCoordinatorCell), (Int16)(-997));
+			_pdf.SetFormFieldData("origofcname", _originatingLocationName, -997);
+			_pdf.SetFormFieldData("origofcstreet", _originatingStreetAddress, -997);
+			_pdf.SetFormFieldData("origofcbldg", _originatingBuildingFloor, -997);
+			_pdf.SetFormFieldData("origofccity", _originatingCity == string.Empty?string.Empty:_originatingCity +", IL", -997);
+			_pdf.SetFormFieldData("origofccode", _originatingLocationCode, -997);
+			_pdf.SetFormFieldData("origcoord", _originatingPropertyControlCoordinatorName, -997);
+			_pdf.SetFormFieldData("origofcphone",Utility.GetPhone(_originatingPropertyControlCoordinatorPhone), -997);
+			_pdf.SetFormFieldData("origofcpager", Utility.GetPhone(_originatingPropertyControlCoordinatorPager), -997);
+			_pdf.SetFormFieldData("origofccell", Utility.GetPhone(_originatingPropertyControlCoordinatorCell), -997);
 
-			_pdf.SetFormFieldData("transofcname", _assigneeLocationName, (Int16)(-997));
-			_pdf.SetFormFieldData("transofcstreet", _assigneeStreetAddress, (Int16)(-997));
-			_pdf.SetFormFieldData("transofcbldg", _assigneeBuildingFloor, (Int16)(-997));
-			_pdf.SetFormFieldData("transofccity", _assigneeCity == string.Empty?string.Empty:_assigneeCity +", IL", (Int16)(-997));
-			_pdf.SetFormFieldData("transofccode", _assigneeLocationCode, (Int16)(-997));
-			_pdf.SetFormFieldData("transcoord", _assigneePropertyControlCoordinatorName, (Int16)(-997));
-			_pdf.SetFormFieldData("traqnsofcphone",Utility.GetPhone(_assigneePropertyControlCoordinatorPhone), (Int16)(-997));
-			_pdf.SetFormFieldData("transofcpager", Utility.GetPhone(_assigneePropertyControlCoordinatorPager), (Int16)(-997));
-			_pdf.SetFormFieldData("transofccell", Utility.GetPhone(_assigneePropertyControlCoordinatorCell), (Int16)(-997));
+			_pdf.SetFormFieldData("transofcname", _assigneeLocationName, -997);
+			_pdf.SetFormFieldData("transofcstreet", _assigneeStreetAddress, -997);
+			_pdf.SetFormFieldData("transofcbldg", _assigneeBuildingFloor, -997);
+			_pdf.SetFormFieldData("transofccity", _assigneeCity == string.Empty?string.Empty:_assigneeCity +", IL", -997);
+			_pdf.SetFormFieldData("transofccode", _assigneeLocationCode, -997);
+			_pdf.SetFormFieldData("transcoord", _assigneePropertyControlCoordinatorName, -997);
+			_pdf.SetFormFieldData("traqnsofcphone",Utility.GetPhone(_assigneePropertyControlCoordinatorPhone), -997);
+			_pdf.SetFormFieldData("transofcpager", Utility.GetPhone(_assigneePropertyControlCoordinatorPager), -997);
+			_pdf.SetFormFieldData("transofccell", Utility.GetPhone(_assigneePropertyControlCoordinatorCell), -997);
 
 			for(int i = 0; i < Math.Min(6, _misTransactions.Count);i++)
 			{
 				MISTransaction t = (MISTransaction) _misTransactions[i];
-				_pdf.SetFormFieldData("tag"+(i+1), t.TagNumber, (Int16)(-997));
-				_pdf.SetFormFieldData("serial"+(i+1), t.SerialNumber, (Int16)(-997));
-				_pdf.SetFormFieldData("manuf"+(i+1), t.Manufacturer, (Int16)(-997));
-				_pdf.SetFormFieldData("boa"+(i+1), t.BOANumber, (Int16)(-997));
-				_pdf.SetFormFieldData("mod"+(i+1), t.Model, (Int16)(-997));
-				_pdf.SetFormFieldData("racf"+(i+1), t.UserName, (Int16)(-997));
+				_pdf.SetFormFieldData("tag"+(i+1), t.TagNumber, -997);
+				_pdf.SetFormFieldData("serial"+(i+1), t.SerialNumber, -997);
+				_pdf.SetFormFieldData("manuf"+(i+1), t.Manufacturer, -997);
+				_pdf.SetFormFieldData("boa"+(i+1), t.BOANumber, -997);
+				_pdf.SetFormFieldData("mod"+(i+1), t.Model, -997);
+				_pdf.SetFormFieldData("racf"+(i+1), t.UserName, -997);
 			}
 
 			_pdf.FlattenRemainingFormFields= -998;
-			_pdf.CopyForm((Int16)0, (Int16)0);
+			_pdf.CopyForm(0, 0);
 
 			_pdf.CloseInputFile();
 
@@ -271,16 +271,16 @@ namespace LanraZo.Modules.TORVILIOEquipment
 			for(int i = 6; i < _misTransactions.Count;i++)
 			{
 				MISTransaction t = (MISTransaction) _misTransactions[i];
-				_pdf.SetFormFieldData("tag"+(i+1), t.TagNumber, (Int16)(-997));
-				_pdf.SetFormFieldData("serial"+(i+1), t.SerialNumber, (Int16)(-997));
-				_pdf.SetFormFieldData("manuf"+(i+1), t.Manufacturer, (Int16)(-997));
-				_pdf.SetFormFieldData("boa"+(i+1), t.BOANumber, (Int16)(-997));
-				_pdf.SetFormFieldData("mod"+(i+1), t.Model, (Int16)(-997));
-				_pdf.SetFormFieldData("racf"+(i+1), t.UserName, (Int16)(-997));
+				_pdf.SetFormFieldData("tag"+(i+1), t.TagNumber, -997);
+				_pdf.SetFormFieldData("serial"+(i+1), t.SerialNumber, -997);
+				_pdf.SetFormFieldData("manuf"+(i+1), t.Manufacturer, -997);
+				_pdf.SetFormFieldData("boa"+(i+1), t.BOANumber, -997);
+				_pdf.SetFormFieldData("mod"+(i+1), t.Model, -997);
+				_pdf.SetFormFieldData("racf"+(i+1), t.UserName, -997);
 			}
 
 			_pdf.FlattenRemainingFormFields= -998;
-			_pdf.CopyForm((Int16)0, (Int16)0);
+			_pdf.CopyForm(0, 0);
 
 			_pdf.CloseInputFile();
 
@@ -294,33 +294,33 @@ namespace LanraZo.Modules.TORVILIOEquipment
 			if(! _openedPDF)
 				_pdf.OpenOutputFile("MEMORY");
 				
-			_pdf.SetFormFieldData("From: Contact", _originatingPropertyControlCoordinatorName, (Int16)(-997));
-			_pdf.SetFormFieldData("Phone Number", Utility.GetPhone(_originatingPropertyControlCoordinatorPhone), (Int16)(-997));
-			_pdf.SetFormFieldData("Office Name", _originatingLocationName, (Int16)(-997));
-			_pdf.SetFormFieldData("Street Address", _originatingStreetAddress, (Int16)(-997));
-			_pdf.SetFormFieldData("Bldg", string.Empty, (Int16)(-997));
-			_pdf.SetFormFieldData("City", _originatingCity == string.Empty ? string.Empty : _originatingCity +", IL", (Int16)(-997));
-			_pdf.SetFormFieldData("Location Code", _originatingLocationCode, (Int16)(-997));
+			_pdf.SetFormFieldData("From: Contact", _originatingPropertyControlCoordinatorName, -997);
+			_pdf.SetFormFieldData("Phone Number", Utility.GetPhone(_originatingPropertyControlCoordinatorPhone), -997);
+			_pdf.SetFormFieldData("Office Name", _originatingLocationName, -997);
+			_pdf.SetFormFieldData("Street Address", _originatingStreetAddress, -997);
+			_pdf.SetFormFieldData("Bldg", string.Empty, -997);
+			_pdf.SetFormFieldData("City", _originatingCity == string.Empty ? string.Empty : _originatingCity +", IL", -997);
+			_pdf.SetFormFieldData("Location Code", _originatingLocationCode, -997);
 
-			_pdf.SetFormFieldData("From: Contact 2", _assigneePropertyControlCoordinatorName, (Int16)(-997));
-			_pdf.SetFormFieldData("Phone Number 2", Utility.GetPhone(_assigneePropertyControlCoordinatorPhone), (Int16)(-997));
-			_pdf.SetFormFieldData("Office Name 2", _assigneeLocationName, (Int16)(-997));
-			_pdf.SetFormFieldData("Street Address 2", _assigneeStreetAddress, (Int16)(-997));
-			_pdf.SetFormFieldData("Bldg 2", string.Empty, (Int16)(-997));
-			_pdf.SetFormFieldData("City 2", _assigneeCity == string.Empty ? string.Empty : _assigneeCity+", IL", (Int16)(-997));
-			_pdf.SetFormFieldData("Location Code 2", _assigneeLocationCode, (Int16)(-997));
+			_pdf.SetFormFieldData("From: Contact 2", _assigneePropertyControlCoordinatorName, -997);
+			_pdf.SetFormFieldData("Phone Number 2", Utility.GetPhone(_assigneePropertyControlCoordinatorPhone), -997);
+			_pdf.SetFormFieldData("Office Name 2", _assigneeLocationName, -997);
+			_pdf.SetFormFieldData("Street Address 2", _assigneeStreetAddress, -997);
+			_pdf.SetFormFieldData("Bldg 2", string.Empty, -997);
+			_pdf.SetFormFieldData("City 2", _assigneeCity == string.Empty ? string.Empty : _assigneeCity+", IL", -997);
+			_pdf.SetFormFieldData("Location Code 2", _assigneeLocationCode, -997);
 
 			int i = 1;
 			foreach(BusinessServicesTransaction t in _businessServicesTransactions)
 			{
-				_pdf.SetFormFieldData("Tag Number"+(i == 1?string.Empty:" "+i), t.TagNumber, (Int16)(-997));
-				_pdf.SetFormFieldData("Description"+(i == 1?string.Empty:" "+i), (t.Manufacturer == string.Empty?string.Empty:t.Manufacturer +" ")+t.Model, (Int16)(-997));
-				_pdf.SetFormFieldData("User Name/User ID"+(i == 1?string.Empty:" "+i), t.UserName, (Int16)(-997));
+				_pdf.SetFormFieldData("Tag Number"+(i == 1?string.Empty:" "+i), t.TagNumber, -997);
+				_pdf.SetFormFieldData("Description"+(i == 1?string.Empty:" "+i), (t.Manufacturer == string.Empty?string.Empty:t.Manufacturer +" ")+t.Model, -997);
+				_pdf.SetFormFieldData("User Name/User ID"+(i == 1?string.Empty:" "+i), t.UserName, -997);
 				i++;
 			}
 			
 			_pdf.FlattenRemainingFormFields= -998;
-			_pdf.CopyForm((Int16)0, (Int16)0);
+			_pdf.CopyForm(0, 0);
 
 			_pdf.CloseInputFile();
 
