@@ -1,9 +1,0 @@
-namespace LanraZo
-{
-	public enum SqlRepeaterCacheType
-	{
-		None,
-		QueryResults,
-		HTML
-	}
-}
